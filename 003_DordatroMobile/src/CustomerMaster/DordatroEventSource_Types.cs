@@ -1,0 +1,18 @@
+namespace Dordatro.Mobile.CustomerMaster
+{
+    public enum DordatroEventSource
+    {
+        Mobile,
+        Facebook,
+        Clienteling,
+        Store
+    }
+
+    public enum DordatroEventTypes
+    {
+        UpdateProfile,
+        StoreCheckin,
+        Buy,
+        Selfie
+    }
+}

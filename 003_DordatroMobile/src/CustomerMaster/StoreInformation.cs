@@ -1,0 +1,7 @@
+namespace Dordatro.Mobile.CustomerMaster
+{
+    public class StoreInformation
+    {
+        public string StoreReferenceCode { get; set; }
+    }
+}

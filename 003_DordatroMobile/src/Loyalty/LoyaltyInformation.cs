@@ -1,0 +1,30 @@
+namespace Dordatro.Mobile.Loyalty
+{
+    public enum LoyaltyUnitType
+    {
+        Points,
+        Money
+    }
+
+    public enum LoyaltyTransactionType
+    {
+        EarnRule,
+        OfferRule,
+        OfferUse,
+        PurseUse,
+        ImmediateBenefitUse,
+        PointsExpiration,
+        UnitsSpending,
+        VoucherGift,
+        CharityDonation,
+        GameRegistration
+    }
+
+    public enum VoucherStatus
+    {
+        Usable,
+        AlreadyUsed,
+        Expired,
+        NotYetUsable
+    }
+}
