@@ -76,7 +76,8 @@ namespace Dordatro.Mobile
         }
 
         /// <summary>
-        /// The URL properties are read-only. Only the constructor and SwitchToProd change them.
+        /// The URL properties are read-only. Only the constructor, SwitchToProd and UseServer change
+        /// them.
         /// </summary>
         public string OAuthUrl
         {
@@ -219,6 +220,25 @@ namespace Dordatro.Mobile
             this.contentsUrl = "https://content.msgplatform.example/content/rest";
 
             this.loyaltyMobileUrl = "https://loyaltymobile.marketingapi.example";
+        }
+
+        /// <summary>
+        /// Sends every service to one server: each address keeps its own path on serverUrl. Like
+        /// SwitchToProd, call it before any request is built.
+        /// </summary>
+        public void UseServer(string serverUrl)
+        {
+            Func<string, string> onServer = url => serverUrl.TrimEnd('/') + new Uri(url).AbsolutePath.TrimEnd('/');
+            this.oAuthUrl = onServer(oAuthUrl);
+            this.customerMasterUrl = onServer(customerMasterUrl);
+            this.loyaltyUrl = onServer(loyaltyUrl);
+            this.mobileUrl = onServer(mobileUrl);
+            this.gamesUrl = onServer(gamesUrl);
+            this.mallShopsUrl = onServer(mallShopsUrl);
+            this.charityUrl = onServer(charityUrl);
+            this.receiptsUrl = onServer(receiptsUrl);
+            this.contentsUrl = onServer(contentsUrl);
+            this.loyaltyMobileUrl = onServer(loyaltyMobileUrl);
         }
     }
 }

@@ -82,7 +82,7 @@ namespace Dordatro.Mobile
         /// <param name="urlParameters">Url parameters to add after action name. e.g. "?id=22"</param>
         /// <typeparam name="T"></typeparam>
         /// <returns>Any object sent by the server.</returns>
-        protected virtual async Task<T> Get<T>(string resource, Dictionary<string, object> urlParameters)
+        protected virtual async Task<T> Get<T>(string resource, Dictionary<string, object> urlParameters = null)
         {           
             try
             {

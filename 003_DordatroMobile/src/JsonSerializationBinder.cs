@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System;
+using System.Runtime.Serialization;
 using Newtonsoft.Json;
 namespace Dordatro.Mobile
 {
@@ -11,7 +12,7 @@ namespace Dordatro.Mobile
     public class JsonSerializationBinder : SerializationBinder
     {
         private readonly Dictionary<string, Type> types;
-        public JsonSerializationBinder(IEnumerable<Type> types)
+        public JsonSerializationBinder(params Type[] types)
         {
             // Names are matched ignoring case; two registered types with the same short name make
             // ToDictionary throw.

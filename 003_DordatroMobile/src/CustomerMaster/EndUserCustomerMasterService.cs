@@ -81,7 +81,7 @@ namespace Dordatro.Mobile.CustomerMaster
             Stopwatch updateStopwatch = Stopwatch.StartNew();
             // Both source and brand go into the path without escaping, so they must be valid URL
             // path segments.
-            await this.Put(string.Format("/me/person/source/{0}/brand/{1}", source.ToString(), brand), customHeaders: null, content: serializedPerson).ConfigureAwait(false);
+            await this.Put(string.Format("/me/person/source/{0}/brand/{1}", source.ToString(), brand), urlParameters: null, jsonContent: serializedPerson).ConfigureAwait(false);
             // The stopwatch is stopped before Track runs, so the collector's own work is not
             // counted. If Put throws, this line and Track are skipped, and failed calls are never
             // reported.
@@ -118,7 +118,7 @@ namespace Dordatro.Mobile.CustomerMaster
             Stopwatch updateStopwatch = Stopwatch.StartNew();
             // The source segment is fixed to "mobile", unlike UpdatePerson, where the caller
             // chooses it.
-            await this.Put(string.Format("/me/person/source/mobile/brand/{0}", brand), customHeaders: null, content: serializedMobileApp).ConfigureAwait(false);
+            await this.Put(string.Format("/me/person/source/mobile/brand/{0}", brand), urlParameters: null, jsonContent: serializedMobileApp).ConfigureAwait(false);
             updateStopwatch.Stop();
             await this.performanceCollector.Track("PUT", "/me/person/source/mobile/brand/{brand}", updateStopwatch.Elapsed);
         }
@@ -263,7 +263,7 @@ namespace Dordatro.Mobile.CustomerMaster
 
             // Build call.
             Stopwatch updateStopwatch = Stopwatch.StartNew();
-            await this.Put(resource, customHeaders: null, content: serializedHobbyIds).ConfigureAwait(false);
+            await this.Put(resource, urlParameters: null, jsonContent: serializedHobbyIds).ConfigureAwait(false);
             updateStopwatch.Stop();
             await this.performanceCollector.Track("PUT", resource, updateStopwatch.Elapsed);
         }

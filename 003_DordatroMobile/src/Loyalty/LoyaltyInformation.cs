@@ -25,6 +25,12 @@ namespace Dordatro.Mobile.Loyalty
         Usable,
         AlreadyUsed,
         Expired,
-        NotYetUsable
+        NotYetUsable,
+        Available,
+        Claimed,
+        Created,
+        Activated,
+        Redeemed,
+        Used
     }
 }

@@ -14,6 +14,16 @@ namespace Dordatro.Mobile.Receipts
         Rejected,
         OcrRejected,
         InvalidDate,
-        Duplicated
+        Duplicated,
+        NotHandledYet,
+        Validated,
+        Unattached,
+        NotImage,
+        ToBeValidated,
+        UnknownStore,
+        EligibleProductNotFound,
+        IncorrectAmount,
+        UsedUpGain,
+        UnReadable
     }
 }

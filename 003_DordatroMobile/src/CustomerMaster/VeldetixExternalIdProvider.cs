@@ -1,0 +1,9 @@
+namespace Dordatro.Mobile.CustomerMaster
+{
+    public class VeldetixExternalIdProvider
+    {
+        public string Login { get; set; }
+
+        public string Password { get; set; }
+    }
+}
