@@ -67,8 +67,8 @@ namespace Branding
             await DependencyService.Get<IFileManager>().WriteString("refresh_token", endUserAuthenticationProvider.RefreshToken);
 
             PersonManager = new PersonManager(
-                new EndUserCustomerMasterService(Configuration.Instance.CustomerMasterUrl, endUserAuthenticationProvider, PerformanceCollector),
-                new EndUserLoyaltyService(Configuration.Instance.LoyaltyUrl, endUserAuthenticationProvider, PerformanceCollector),
+                new EndUserCustomerMasterService(Dordatro.Mobile.Configuration.Instance.CustomerMasterUrl, endUserAuthenticationProvider, PerformanceCollector),
+                new EndUserLoyaltyService(Dordatro.Mobile.Configuration.Instance.LoyaltyUrl, endUserAuthenticationProvider, PerformanceCollector),
                 isLoggedWithExternalProvider);
 
             //We refresh the person
@@ -160,9 +160,9 @@ namespace Branding
                 if (!string.IsNullOrEmpty(refreshToken))
                 {
                     UserDialogs.Instance.ShowLoading(AppResources.Connecting);
-                    var endUserAuthenticationProvider = new OAuth2UsernamePasswordAuthenticationProvider(Configuration.Instance.OAuthUrl,
-                                                                                                           Configuration.Instance.ClientId,
-                                                                                                           Configuration.Instance.ClientSecret,
+                    var endUserAuthenticationProvider = new OAuth2UsernamePasswordAuthenticationProvider(Dordatro.Mobile.Configuration.Instance.OAuthUrl,
+                                                                                                           Dordatro.Mobile.Configuration.Instance.ClientId,
+                                                                                                           Dordatro.Mobile.Configuration.Instance.ClientSecret,
                                                                                                            refreshToken);
 
                     // A faulted token request only hides the loading dialog, so the user stays on

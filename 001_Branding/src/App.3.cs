@@ -1,61 +1,10 @@
-using System.Net.Http;
 using Xamarin.Forms;
-using Dordatro.Mobile;
-using Acr.UserDialogs;
-using Plugin.Connectivity;
 using Branding.Controls;
-using Branding.Services.ApiClient;
-using Branding.Services.Crashes;
-using Branding.Services.DataProvider;
-using Branding.Services.LinkOpener;
-using Branding.Services.Analytics;
-using Branding.Services.PageNavigation;
-using Branding.Services.Images;
-using Microsoft.AppCenter;
 
 namespace Branding
 {
 	public partial class App : Application
 	{
-		public App ()
-		{
-			InitializeComponent ();
-
-			// Lazy singletons are built on first request, so one HttpClient is shared by every
-			// user of the API client.
-			Locator.CurrentMutable.RegisterLazySingleton (() => new HttpApiClient (new HttpClient (), new VermeerCrypto ()), typeof (IHttpApiClient));
-			Locator.CurrentMutable.RegisterLazySingleton (() => new CrashManager (), typeof (ICrashManager));
-			// The data provider resolves the API client when it is first built, so the client must
-			// stay registered under IHttpApiClient.
-			Locator.CurrentMutable.RegisterLazySingleton (() => new DataProvider ((IHttpApiClient)Locator.Current.GetService (typeof (IHttpApiClient))), typeof (IDataProvider));
-			Locator.CurrentMutable.RegisterLazySingleton (() => new PageNavigationService (), typeof (IPageNavigationService));
-            Locator.CurrentMutable.RegisterLazySingleton(() => new AnalyticsManager(), typeof(IAnalyticsManager));
-            Locator.CurrentMutable.RegisterLazySingleton(() => new LinkOpener(), typeof(ILinkOpener));
-            Locator.CurrentMutable.RegisterLazySingleton(() => new ImageProvider(), typeof(IImageProvider));
-            Locator.CurrentMutable.RegisterInstance<IUserDialogs>(UserDialogs.Instance);
-
-		    // The main page is created after registration, so it can resolve any of the services
-		    // above.
-		    MainPage = new NavigationPage(new MainPage.MainPage());
-		}
-
-		protected override void OnStart ()
-		{
-			// Crash and usage reporting start only once the app starts, after every service is
-			// already registered in the constructor.
-			AppCenter.Start(Constants.APP_CENTER_ANDROID, typeof(Microsoft.AppCenter.Analytics.Analytics), typeof(Microsoft.AppCenter.Crashes.Crashes));
-		}
-
-		protected override void OnSleep ()
-		{
-			// Handle when your app sleeps
-		}
-
-		protected override void OnResume ()
-		{
-			// Handle when your app resumes
-		}
-
 		internal ViewCell CreateItemCardCell ()
 		{
 			var grid = new Grid {

@@ -1,12 +1,7 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Dordatro.ApplicationResources;
-using System.Globalization;
-using System.Threading;
 
-using Branding.Views;
-using Branding.ViewModels.Main;
 using Branding.Controls;
 using Branding.MarkupExtensions;
 
@@ -14,65 +9,6 @@ namespace Branding
 {
 	public partial class App : Application
 	{
-        void SetLanguage()
-        {
-            // Throws CultureNotFoundException when the short name is not a culture the platform
-            // knows, which would stop the app from starting.
-            CultureInfo ci = new CultureInfo(AppLanguages.CurrentLanguage.ShortName);
-            // Default cultures cover threads created later; the two lines below cover the current
-            // thread, which already exists and keeps its own culture.
-            CultureInfo.DefaultThreadCurrentCulture = ci;
-            CultureInfo.DefaultThreadCurrentUICulture = ci;
-            Thread.CurrentThread.CurrentCulture = ci;
-            Thread.CurrentThread.CurrentUICulture = ci;
-
-            // Resource lookups read their own Culture, so both resource classes need the same
-            // culture or strings would mix languages.
-            AppResources.Culture = ci;
-            User.AppResources.Culture = ci;
-        }
-
-		public App ()
-		{
-            // Runs before any page is built, so localized titles and labels resolve in the chosen
-            // language.
-            SetLanguage();
-
-            DordatroInstanceUtils.Current = new DordatroInstanceImplementation();
-
-            var nav = new NavigationPage(new StartupView());
-            MainPage = nav;
-
-            MainPage.Title = Settings.Localize("ApplicationTitle");
-            nav.ToolbarItems.Add(
-            new ToolbarItem
-            {
-                Icon = "ic_search.png",
-                Command = new Xamarin.Forms.Command(() => { DependencyService.Get<IToolbar>().OnOpenSearch(); })
-            }
-            );
-        }
-
-        /// <summary>
-        /// Replaces the whole navigation stack, so there is no back navigation to the start page.
-        /// </summary>
-        public void DisplayLuggageView(Order order)
-        {
-            var nav = new NavigationPage(new LuggageView());
-            MainPage = nav;
-
-            MainPage.Title = Settings.Localize("ApplicationTitle");
-            nav.ToolbarItems.Add(
-            new ToolbarItem
-            {
-                Icon = "ic_search.png",
-                Command = new Xamarin.Forms.Command(() => { DependencyService.Get<IToolbar>().OnOpenSearch(); })
-            }
-            );
-
-            (MainPage.BindingContext as LuggageViewModel).Order = order;
-        }
-
         DataTemplate CreateUsageCardTemplate()
         {
             return new DataTemplate(() =>
@@ -145,7 +81,7 @@ namespace Branding
 
                 var badge = new Badge();
                 Grid.SetRow(badge, 1);
-                // "{0:d}" is the short date pattern of the current culture set in SetLanguage,
+                // "{0:d}" is the short date pattern of the current culture,
                 // e.g. 3/14/2024 for en-US.
                 badge.SetBinding(Badge.TextProperty, new Binding("Item.EndDate", stringFormat: "{0:d}"));
                 badge.SetValue(Badge.ColorProperty, Color.Red);

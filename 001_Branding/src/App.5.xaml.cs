@@ -9,7 +9,7 @@ namespace Branding
 {
     public partial class App : Application
     {
-        private static DataTemplate BuildCouponDataTemplate()
+        internal static DataTemplate BuildCouponDataTemplate()
         {
             // The factory runs once per realized item, so each card gets its own views and name
             // scope; nothing here is shared between cards.

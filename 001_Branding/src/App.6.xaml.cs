@@ -10,7 +10,7 @@ namespace Branding
         /// <summary>
         /// Template of a reward that cannot be unlocked yet (not enough points)
         /// </summary>
-        private DataTemplate CreateLockedItemTemplate()
+        internal DataTemplate CreateLockedItemTemplate()
         {
             // Each invocation of the factory builds a fresh card tree, so no view is shared
             // between list cells; the style and colour lookups below throw if the keys are absent

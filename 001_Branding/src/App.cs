@@ -64,7 +64,7 @@ namespace Branding
         private async Task<IEnumerable<ParameterValue>> LoadFeaturesFlippingFromServer()
         {
             var parametersValues = await new ParametersValuesService(
-                    Configuration.Instance.MobileUrl,
+                    Dordatro.Mobile.Configuration.Instance.MobileUrl,
                     SDKAuthenticationProvider,
                     PerformanceCollector)
                 .GetParameters();
@@ -95,7 +95,7 @@ namespace Branding
                         var globalize = DependencyService.Get<ILocalize>();
                         var culture = globalize.GetCurrentCultureInfo();
 
-                        var installationService = new InstallationService(Configuration.Instance.MobileUrl, 
+                        var installationService = new InstallationService(Dordatro.Mobile.Configuration.Instance.MobileUrl, 
                             SDKAuthenticationProvider, 
                             PerformanceCollector);
 
@@ -115,7 +115,7 @@ namespace Branding
                         }
                         else if (Device.RuntimePlatform == Device.iOS)
                         {
-                            platform = MobilePlatform.iOS;
+                            platform = MobilePlatform.IOS;
                         }
                         else
                         {
@@ -138,11 +138,11 @@ namespace Branding
                         // adds another id.
                         this.PersonManager.Person.MobileApp.MobileContactIds.Add(newInstallation.ContactId);
 
-                        var customerMasterService = new EndUserCustomerMasterService(Configuration.Instance.CustomerMasterUrl, 
+                        var customerMasterService = new EndUserCustomerMasterService(Dordatro.Mobile.Configuration.Instance.CustomerMasterUrl, 
                                 AuthenticationProvider,
                                 PerformanceCollector);
 
-                        await customerMasterService.UpdateMobileContactIds(Configuration.Instance.Brand, PersonManager.Person.MobileApp);
+                        await customerMasterService.UpdateMobileContactIds(Dordatro.Mobile.Configuration.Instance.Brand, PersonManager.Person.MobileApp);
 
                         // The file is written last, so it exists only after both remote calls
                         // succeeded.
@@ -161,7 +161,7 @@ namespace Branding
                         {
                             savedInstallation.DeviceToken = appDeviceInformation.GetDeviceToken();
 
-                            var installationService = new InstallationService(Configuration.Instance.MobileUrl,
+                            var installationService = new InstallationService(Dordatro.Mobile.Configuration.Instance.MobileUrl,
                                 SDKAuthenticationProvider,
                                 PerformanceCollector);
 

@@ -23,6 +23,9 @@ namespace Branding.Configuration
         
         public string Brand { get; set; }
 
+        /// <summary>The back end's address; when set, every service is sent there.</summary>
+        public string ServerUrl { get; set; }
+
         public string UrlScheme { get; set; }
 
         public string MobileCenterKey { get; set; }

@@ -4,24 +4,25 @@ using Xamarin.Forms;
 
 namespace Branding.Converters
 {
+    /// <summary>
+    /// Maps a count to a visibility flag: zero gives false, any other count true, and the parameter
+    /// "inverse" (any case) flips both.
+    /// </summary>
     public class CountToBooleanConverter : IValueConverter
     {
-        #region Methods ( IValueConverter )
-
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // The value must be a boxed int. Zero and negative counts give false.
-            return ((int)value) > 0;
+            bool inverse = "inverse".Equals((string)parameter, StringComparison.OrdinalIgnoreCase);
+            if ((int)value == 0)
+            {
+                return inverse ? true : false;
+            }
+            return inverse ? false : true;            
         }
 
-        /// <summary>
-        /// Binding back to the source is not supported.
-        /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             throw new NotSupportedException();
         }
-
-        #endregion Methods ( IValueConverter )
     }
 }

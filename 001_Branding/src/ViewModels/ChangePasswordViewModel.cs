@@ -9,6 +9,7 @@ using Dordatro.Mobile.CustomerMaster;
 
 namespace Branding.ViewModels
 {
+    using Configuration = Dordatro.Mobile.Configuration;
     /// <summary>
     /// View model for the change-password screen; saving is only possible once all three fields are
     /// filled and the confirmation matches.

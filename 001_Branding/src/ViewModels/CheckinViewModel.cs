@@ -9,13 +9,13 @@ using Acr.UserDialogs;
 using Xamarin.Forms;
 using GalaSoft.MvvmLight.Messaging;
 using Branding.Messages;
-using Branding.Data;
 using System.Runtime.CompilerServices;
 using Dordatro.Mobile.Common;
 using Dordatro.Mobile.CustomerMaster;
 
 namespace Branding.ViewModels
 {
+    using Configuration = Dordatro.Mobile.Configuration;
     /// <summary>
     /// View model behind the check-in action: sends a check-in event for the current person to the
     /// customer master service, then confirms it to the user.
@@ -39,7 +39,7 @@ namespace Branding.ViewModels
 			await customerMasterService.SendEvent(
 				DordatroEventFactory.CreateEventFromType(
 					DordatroEventSource.Branding,
-					DordatroEventTypes.Checkin,
+					DordatroEventTypes.StoreCheckin,
 					Configuration.Instance.Brand,
 					person.Id)
 				).ConfigureAwait(false);

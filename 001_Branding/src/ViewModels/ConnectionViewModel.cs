@@ -1,4 +1,3 @@
-using Branding.Tools;
 using GalaSoft.MvvmLight.Command;
 using System.Threading.Tasks;
 using Dordatro.Mobile;

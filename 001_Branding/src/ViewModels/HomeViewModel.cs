@@ -404,7 +404,7 @@ namespace Branding.ViewModels
         /// </summary>
         private async void ShowHistory()
         {
-            var view = new PointHistoryView();            
+            var view = new MoneyHistoryView();            
             await App.Instance.PushViewAsync(view);
         }
 

@@ -9,7 +9,6 @@ using Dordatro.Mobile;
 using Branding.Messages;
 using System.Threading.Tasks;
 using Branding.Models;
-using Branding.Services;
 
 namespace Branding.ViewModels
 {

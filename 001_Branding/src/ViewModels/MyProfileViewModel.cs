@@ -16,6 +16,7 @@ using System;
 
 namespace Branding.ViewModels
 {
+    using Configuration = Dordatro.Mobile.Configuration;
     public class MyProfileViewModel : ViewModelBase, ILoadableViewModel
     {
         private EndUserCustomerMasterService customerMasterService;
@@ -268,8 +269,8 @@ namespace Branding.ViewModels
             IsVocalMessageEnabled = !String.IsNullOrEmpty(person.Mobile);
             IsSMSEnabled = !String.IsNullOrEmpty(person.Mobile);
             IsEmailActive = optouts.FirstOrDefault(o => o.Media == Media.Email && o.MeanOfContact.Equals(person.Email, StringComparison.OrdinalIgnoreCase)) == null;
-            IsSMSActive = optouts.FirstOrDefault(o => o.Media == Media.Mobile && o.MeanOfContact.Equals(person.Mobile, StringComparison.OrdinalIgnoreCase)) == null;
-            isVocalMessageActive = optouts.FirstOrDefault(o => o.Media == Media.VocalMessaging && o.MeanOfContact.Equals(person.Mobile, StringComparison.OrdinalIgnoreCase)) == null;
+            IsSMSActive = optouts.FirstOrDefault(o => o.Media == Media.Sms && o.MeanOfContact.Equals(person.Mobile, StringComparison.OrdinalIgnoreCase)) == null;
+            isVocalMessageActive = optouts.FirstOrDefault(o => o.Media == Media.Voicemail && o.MeanOfContact.Equals(person.Mobile, StringComparison.OrdinalIgnoreCase)) == null;
             Version = typeof(MyProfileViewModel).GetTypeInfo().Assembly.GetName().Version.ToString();
             var organization = await App.Instance.SDKCustomerMasterService.GetOrganization();
             GCU = organization.GcuUrl;
@@ -299,11 +300,11 @@ namespace Branding.ViewModels
                 // accepted before. UpdateOptout compares that with the toggles to decide whether
                 // anything changes.
                 var isEmailOptoutInexisting = optouts.FirstOrDefault(o => o.Media == Media.Email && o.MeanOfContact.Equals(person.Email, StringComparison.OrdinalIgnoreCase)) == null;
-                var isMobileOptoutInexisting = optouts.FirstOrDefault(o => o.Media == Media.Mobile && o.MeanOfContact.Equals(person.Mobile, StringComparison.OrdinalIgnoreCase)) == null;
-                var isVocalMessageOptoutInexisting = optouts.FirstOrDefault(o => o.Media == Media.VocalMessaging && o.MeanOfContact.Equals(person.Mobile, StringComparison.OrdinalIgnoreCase)) == null;
+                var isMobileOptoutInexisting = optouts.FirstOrDefault(o => o.Media == Media.Sms && o.MeanOfContact.Equals(person.Mobile, StringComparison.OrdinalIgnoreCase)) == null;
+                var isVocalMessageOptoutInexisting = optouts.FirstOrDefault(o => o.Media == Media.Voicemail && o.MeanOfContact.Equals(person.Mobile, StringComparison.OrdinalIgnoreCase)) == null;
                 await UpdateOptout(isEmailActive, isEmailOptoutInexisting, Media.Email);
-                await UpdateOptout(isSMSActive, isMobileOptoutInexisting, Media.Mobile);
-                await UpdateOptout(isVocalMessageActive, isVocalMessageOptoutInexisting, Media.VocalMessaging);
+                await UpdateOptout(isSMSActive, isMobileOptoutInexisting, Media.Sms);
+                await UpdateOptout(isVocalMessageActive, isVocalMessageOptoutInexisting, Media.Voicemail);
                 // Each entry is null or empty on success, and only non-empty entries make the save
                 // report an error. The joined message lists all entries, one per line.
                 var errors = new List<string>();

@@ -12,6 +12,7 @@ using Branding.Models;
 
 namespace Branding.ViewModels
 {
+    using Configuration = Dordatro.Mobile.Configuration;
     /// <summary>
     /// Lists reward offers by cost and marks whether the user's current points cover each one.
     /// </summary>

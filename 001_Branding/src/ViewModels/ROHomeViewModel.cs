@@ -96,7 +96,7 @@ namespace Branding.ViewModels
         /// </summary>
         private async void ShowHistory()
         {
-            await App.Instance.PushViewAsync(new PointHistoryView());
+            await App.Instance.PushViewAsync(new MoneyHistoryView());
         }
 
         private async void ShowGameList()

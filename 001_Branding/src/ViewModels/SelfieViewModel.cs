@@ -184,7 +184,7 @@ namespace Branding.ViewModels
 					{
 						new EndUserCustomerMasterService(Dordatro.Mobile.Configuration.Instance.CustomerMasterUrl,
 							App.Instance.AuthenticationProvider, App.Instance.PerformanceCollector).SendEvent(
-							DordatroEventFactory.CreateEventFromType(DordatroEventSource.AppMobile,
+							DordatroEventFactory.CreateEventFromType(DordatroEventSource.Mobile,
 								DordatroEventTypes.SelfieShared,
 								Dordatro.Mobile.Configuration.Instance.Brand,
 								App.Instance.PersonManager.Person.Id)).Wait();

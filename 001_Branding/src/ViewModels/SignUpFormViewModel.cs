@@ -15,10 +15,10 @@ using Branding.Resources;
 using GalaSoft.MvvmLight.Messaging;
 using Branding.Messages;
 using Branding.Controls;
-using Branding.Views.SingUp;
 
 namespace Branding.ViewModels
 {
+    using Configuration = Dordatro.Mobile.Configuration;
     public partial class SignUpFormViewModel : ViewModelBase, ILoadableViewModel
     {
         /// <summary>

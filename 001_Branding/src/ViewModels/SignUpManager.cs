@@ -11,6 +11,7 @@ using Xamarin.Forms;
 
 namespace Branding.ViewModels
 {
+    using Configuration = Dordatro.Mobile.Configuration;
     /// <summary>
     /// Used for token for business
     /// https://developers.facebook.com/docs/ios/graph?locale=en_US#accesstokens

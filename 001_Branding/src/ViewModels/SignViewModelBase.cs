@@ -3,7 +3,6 @@ using Branding.Configuration;
 using Branding.Controls;
 using Branding.Messages;
 using Branding.Resources;
-using Branding.Services;
 using Branding.Views;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;

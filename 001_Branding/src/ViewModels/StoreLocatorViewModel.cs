@@ -147,7 +147,7 @@ namespace Branding.ViewModels
             try
             {
                 await new Dordatro.Mobile.Loyalty.EndUserLoyaltyService(Dordatro.Mobile.Configuration.Instance.LoyaltyUrl, App.Instance.AuthenticationProvider, App.Instance.PerformanceCollector)
-                .SetStoreReference(Dordatro.Mobile.CustomerMaster.DordatroEventSource.SourceMobile, Dordatro.Mobile.Configuration.Instance.Brand, store.Store.Reference);
+                .SetStoreReference(Dordatro.Mobile.CustomerMaster.DordatroEventSource.Mobile, Dordatro.Mobile.Configuration.Instance.Brand, store.Store.Reference);
 
                 // Selection moves only after the service call succeeds, so a failed save leaves
                 // the previous preferred store marked.
@@ -211,8 +211,8 @@ namespace Branding.ViewModels
                     // Android geo: URI with 0,0 coordinates and the address as the search query.
                     Device.OpenUri(new Uri(string.Format("geo:0,0?q={0}", WebUtility.UrlEncode(address))));
                     break;
-                case Device.WinRT:
-                case Device.WinPhone:
+                case "WinRT":
+                case "WinPhone":
                     Device.OpenUri(new Uri(string.Format("bingmaps:?where={0}", Uri.EscapeDataString(address))));
                     break;
             }

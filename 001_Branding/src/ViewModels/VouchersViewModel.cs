@@ -1,5 +1,6 @@
 namespace Branding.ViewModels
 {
+    using Configuration = Dordatro.Mobile.Configuration;
     using Branding.Models;
     using Branding.Views;
     using GalaSoft.MvvmLight;

@@ -6,6 +6,37 @@ namespace Branding.Views
 {
     public partial class HomeView : ContentPage
     {
+        public HomeView()
+        {
+            InitializeComponent();
+
+            ShortcutsPresenter.ItemTemplate = new DataTemplate(CreateShortcutPairTemplate);
+            VouchersPresenter.ItemTemplate = new DataTemplate(CreateItemTemplate);
+            OffersPresenter.ItemTemplate = new OfferTemplateSelector(App.BuildCouponDataTemplate(), App.Instance.CreateLockedItemTemplate());
+            AdvantagesPresenter.ItemTemplate = new DataTemplate(CreateItemTemplate);
+            GamesPresenter.ItemTemplate = new DataTemplate(LoadTileTemplate);
+            NewsPresenter.ItemTemplate = new DataTemplate(LoadListItemTemplate);
+        }
+
+        /// <summary>An offer the member can afford gets the coupon tile, any other the locked one.</summary>
+        private class OfferTemplateSelector : DataTemplateSelector
+        {
+            private readonly DataTemplate available;
+            private readonly DataTemplate locked;
+
+            public OfferTemplateSelector(DataTemplate available, DataTemplate locked)
+            {
+                this.available = available;
+                this.locked = locked;
+            }
+
+            protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
+            {
+                var points = App.Instance.PersonManager?.Person?.Loyalty?.Points ?? 0;
+                return ((Dordatro.Mobile.Loyalty.Offer)item).Converter.MinimumPoint <= points ? available : locked;
+            }
+        }
+
         protected override async void OnAppearing()
         {
             base.OnAppearing();

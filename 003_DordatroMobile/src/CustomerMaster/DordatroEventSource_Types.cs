@@ -5,7 +5,9 @@ namespace Dordatro.Mobile.CustomerMaster
         Mobile,
         Facebook,
         Clienteling,
-        Store
+        Store,
+        Branding,
+        User
     }
 
     public enum DordatroEventTypes
@@ -13,6 +15,7 @@ namespace Dordatro.Mobile.CustomerMaster
         UpdateProfile,
         StoreCheckin,
         Buy,
-        Selfie
+        Selfie,
+        SelfieShared
     }
 }

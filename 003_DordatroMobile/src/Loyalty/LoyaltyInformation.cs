@@ -3,7 +3,8 @@ namespace Dordatro.Mobile.Loyalty
     public enum LoyaltyUnitType
     {
         Points,
-        Money
+        Money,
+        Bonus
     }
 
     public enum LoyaltyTransactionType
@@ -17,7 +18,9 @@ namespace Dordatro.Mobile.Loyalty
         UnitsSpending,
         VoucherGift,
         CharityDonation,
-        GameRegistration
+        GameRegistration,
+        BonusPurchase,
+        Free
     }
 
     public enum VoucherStatus

@@ -1,6 +1,5 @@
 using Branding.Models;
 using Dordatro.Mobile.Loyalty;
-using Dordatro.Mobile.Search;
 
 namespace Branding.ViewModels.Donations
 {
@@ -10,6 +9,8 @@ namespace Branding.ViewModels.Donations
     /// </summary>
     public class CharityDonationViewModel
     {
+        public CharityDonationViewModel() { }
+
         public CharityDonationViewModel(CharityWrapper charity, DonationModeWrapper mode)
         {
             Mode = mode;

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Branding.Models;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using Dordatro.Mobile.GlobalResources;
 
 using Xamarin.Forms;
 

@@ -3,7 +3,6 @@ using Branding.Models;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using System.Threading.Tasks;
-using Dordatro.Mobile.GlobalResources;
 using Acr.UserDialogs;
 using Branding.Resources;
 using Branding.Views.Donations;

@@ -15,6 +15,7 @@ using Xamarin.Forms;
 
 namespace Branding.ViewModels.Games
 {
+    using Configuration = Dordatro.Mobile.Configuration;
     public class GameListViewModel : ViewModelBase, ILoadableViewModel
     {
         public GameListViewModel()

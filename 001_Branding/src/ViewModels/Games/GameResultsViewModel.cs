@@ -11,6 +11,7 @@ using Dordatro.Mobile.Loyalty;
 
 namespace Branding.ViewModels.Games
 {
+    using Configuration = Dordatro.Mobile.Configuration;
 	/// <summary>
 	/// Loads ended draws and the signed-in customer's own wins for the results screen; both lists
 	/// stay null until OnLoad fills them.

@@ -15,6 +15,7 @@ using Xamarin.Forms;
 
 namespace Branding.ViewModels.Games
 {
+    using Configuration = Dordatro.Mobile.Configuration;
 	/// <summary>
 	/// Detail screen for one game: one row per session with its entry state, plus the terms and the
 	/// entry action.
@@ -22,6 +23,9 @@ namespace Branding.ViewModels.Games
 	public class GameViewModel : ViewModelBase, ILoadableViewModel
     {
         private GameWrapper game;
+
+        public GameViewModel() { }
+
 
         public GameViewModel( GameWrapper gameWrapper, IEnumerable<GameSession> playedSessions )
         {
@@ -88,7 +92,7 @@ namespace Branding.ViewModels.Games
 						session2Wrapper.ActionText = AppResources.GameFreeRegister;
 						session2Wrapper.IsEnabled = true;
                     }
-                    else if ( session2.Mode.Bet.UnitType == LoyaltyUnitType.Point )
+                    else if ( session2.Mode.Bet.UnitType == LoyaltyUnitType.Points )
                     {
                         // A points bet is enabled only when the current balance covers the cost;
                         // an exact match is allowed. With no person manager, the row stays

@@ -13,6 +13,7 @@ using Xamarin.Forms;
 
 namespace Branding.ViewModels.News
 {
+    using Configuration = Dordatro.Mobile.Configuration;
     public class NewsListViewModel : ViewModelBase, ILoadableViewModel
     {
 

@@ -9,6 +9,7 @@ using Xamarin.Forms;
 
 namespace Branding.ViewModels.Profile
 {
+    using Configuration = Dordatro.Mobile.Configuration;
     public class HobbiesViewModel : ViewModelBase, ILoadableViewModel
     {
         private EndUserCustomerMasterService customerMasterService;

@@ -8,6 +8,7 @@ using Xamarin.Forms;
 
 namespace Branding.ViewModels.Receipts
 {
+    using Configuration = Dordatro.Mobile.Configuration;
     /// <summary>
     /// Previews a captured receipt photo and sends it once, then shows a dialog that depends on the
     /// status the server returns.
@@ -89,7 +90,7 @@ namespace Branding.ViewModels.Receipts
                                 }
                             });
                             break;
-                        case ReceiptStatus.DateInvalid:
+                        case ReceiptStatus.InvalidDate:
                             UserDialogs.Instance.Alert(new AlertConfig { Title = "Date invalide", Message = "La date détectée dans votre ticket est trop ancienne.", OnAction = async () => await App.Instance.PopViewAsync() });
                             break;
                         case ReceiptStatus.Duplicated:

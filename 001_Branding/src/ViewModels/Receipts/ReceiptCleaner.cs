@@ -41,7 +41,7 @@ namespace Branding.ViewModels.Receipts
                 case ReceiptStatus.NotImage:
                     status = "Scan impossible";
                     break;
-                case ReceiptStatus.DateInvalid:
+                case ReceiptStatus.InvalidDate:
                     status = "Ticket trop ancien";
                     break;
                 case ReceiptStatus.Rejected:

@@ -7,6 +7,7 @@ using Xamarin.Forms;
 
 namespace Branding.ViewModels.Receipts
 {
+    using Configuration = Dordatro.Mobile.Configuration;
     /// <summary>
     /// Receipt detail page: the title is set at once and the image is fetched from the contents
     /// service when the page loads.

@@ -20,6 +20,7 @@ using Xamarin.Forms;
 
 namespace Branding.ViewModels.Receipts
 {
+    using Configuration = Dordatro.Mobile.Configuration;
     public class ScanReceiptViewModel : FirstRunSupportViewModel
     {
         private ReceiptModel selectedValidatedItem;

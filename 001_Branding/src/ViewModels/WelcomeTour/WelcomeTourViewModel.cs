@@ -7,7 +7,6 @@ using Xamarin.Forms;
 
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using Dordatro.Mobile.GlobalResources;
 using Dordatro.Mobile.Loyalty;
 
 using Branding.Models;

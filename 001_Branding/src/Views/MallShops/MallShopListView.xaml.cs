@@ -3,7 +3,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Dordatro.Helpers;
 using Branding.ViewModels.MallShops;
 using Branding.ViewModels;
 

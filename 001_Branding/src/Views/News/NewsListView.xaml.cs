@@ -3,7 +3,6 @@ using Branding.MarkupExtensions;
 using Branding.ViewModels.News;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Branding.Model.News;
 using System;
 
 namespace Branding.Views.News

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace Branding.Views
+{
+    public partial class ChangePasswordView : ContentPage
+    {
+        public ChangePasswordView()
+        {
+            InitializeComponent();
+        }
+    }
+}
