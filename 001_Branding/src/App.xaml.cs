@@ -15,6 +15,8 @@ using Dordatro.Mobile.Services.Geolocator;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
+[assembly: XamlCompilation(XamlCompilationOptions.Compile)]
+
 namespace Branding
 {
 	public partial class App : Application

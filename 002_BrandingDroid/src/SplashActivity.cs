@@ -14,7 +14,7 @@ namespace Branding.Droid
     /// <summary>
     /// NoHistory drops the splash from the back stack once MainActivity starts.
     /// </summary>
-    [Activity(Theme = "@style/MyTheme.Splash", MainLauncher = false, NoHistory = true)]
+    [Activity(Theme = "@style/MyTheme.Splash", MainLauncher = true, NoHistory = true)]
     public class SplashActivity : AppCompatActivity
     {
         protected override void OnResume()

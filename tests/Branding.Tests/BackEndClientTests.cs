@@ -9,7 +9,7 @@ using Dordatro.Mobile.Mobile;
 using Dordatro.Mobile.Receipts;
 using Xunit;
 
-namespace Branding.Tests
+namespace Tests
 {
     /// <summary>003's own clients against the server stand-in.</summary>
     public class BackEndClientTests

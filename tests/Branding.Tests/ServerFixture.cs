@@ -3,7 +3,7 @@ using Microsoft.AspNetCore.Builder;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
-namespace Branding.Tests
+namespace Tests
 {
     /// <summary>Starts the server stand-in once for the whole run, on the app's default ServerUrl.</summary>
     public static class ServerFixture

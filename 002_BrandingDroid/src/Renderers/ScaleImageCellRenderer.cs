@@ -4,7 +4,7 @@ using Branding.Droid.Renderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ExportRenderer(typeof(Branding.ScaleImageCell), typeof(ScaleImageCellRenderer))]
+[assembly: ExportRenderer(typeof(Branding.Controls.ScaleImageCell), typeof(ScaleImageCellRenderer))]
 namespace Branding.Droid.Renderers
 {
 	/// <summary>

@@ -43,7 +43,7 @@ namespace Branding.Droid.Renderers
                 int width = (int)Math.Ceiling(Element.Bounds.Width * density + .5);
                 int height = (int)Math.Ceiling(Element.Bounds.Height * density + .5);
 
-                var rect = new RectF(new Rect(0, 0, width, height));
+                var rect = new RectF(new global::Android.Graphics.Rect(0, 0, width, height));
 
                 float topLeftCornerRadius = 0;
                 float topRightCornerRadius = 0;
