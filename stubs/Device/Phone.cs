@@ -31,6 +31,12 @@ namespace Device
             Directory.CreateDirectory(Path.Combine(home, "Documents"));
             System.Environment.SetEnvironmentVariable("HOME", Path.GetFullPath(home));
             HttpTracker.Start();
+            // The phone's language is the process's, as on Android.
+            var culture = new System.Globalization.CultureInfo(Java.Util.Locale.Default.ToString().Replace('_', '-'));
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = culture;
+            System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = culture;
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+            System.Globalization.CultureInfo.CurrentUICulture = culture;
             // A phone starts as a new process: the libraries' shared state starts afresh.
             Looper.Prepare();
             GalaSoft.MvvmLight.Messaging.Messenger.Reset();
@@ -213,6 +219,8 @@ namespace Device
                     text.AppendLine(indent + line);
                 if (child is ListView list)
                     WriteRows(text, list, indent + "  ");
+                else if (child is TableView table)
+                    WriteTable(text, table, indent + "  ");
                 else
                     Write(text, child, child is Layout && line != null ? indent + "  " : indent);
             }
@@ -227,6 +235,34 @@ namespace Device
                     text.AppendLine(indent + Flatten(MakeCell(list, list.GroupHeaderTemplate, list.ItemsSource.Cast<object>().ElementAt(group))));
                 lastGroup = group;
                 text.AppendLine(indent + "- " + Flatten(cell));
+            }
+        }
+
+        private void WriteTable(StringBuilder text, TableView table, string indent)
+        {
+            foreach (var section in table.Root)
+            {
+                if (!string.IsNullOrEmpty(section.Title))
+                    text.AppendLine(indent + "# " + section.Title);
+                foreach (var cell in section)
+                {
+                    var line = CellLine(cell);
+                    if (line != null)
+                        text.AppendLine(indent + line + (cell.IsEnabled ? "" : " (disabled)"));
+                    else if (cell is ViewCell viewCell)
+                        Write(text, viewCell, indent);
+                }
+            }
+        }
+
+        private static string CellLine(Cell cell)
+        {
+            switch (cell)
+            {
+                case EntryCell entry: return $"<{entry.Label}> = \"{entry.Text}\"";
+                case SwitchCell toggle: return $"({(toggle.On ? "on" : "off")}) {toggle.Text}";
+                case TextCell textCell: return $"[{textCell.Text}]";
+                default: return null;
             }
         }
 
@@ -280,9 +316,11 @@ namespace Device
             switch (element)
             {
                 case Button button:
-                    return $"[{button.Text}]" + (button.IsEnabled ? "" : " (disabled)");
+                    var caption = string.IsNullOrEmpty(button.Text) ? ((Platform.GetRenderer(button) as IVisualElementRenderer)?.NativeView as Android.Widget.TextView)?.Text : button.Text;
+                    return $"[{caption}]" + (button.IsEnabled ? "" : " (disabled)");
                 case Entry entry:
-                    return $"<{Name(entry, entry.Placeholder)}> = \"{(IsHidden(entry) ? new string('•', entry.Text?.Length ?? 0) : entry.Text)}\"" + (entry.IsEnabled ? "" : " (disabled)");
+                    return $"<{Name(entry, entry.Placeholder)}> = \"{(IsHidden(entry) ? new string('•', entry.Text?.Length ?? 0) : entry.Text)}\""
+                           + (EyeOf(entry) != null ? " [eye]" : "") + (entry.IsEnabled ? "" : " (disabled)");
                 case Editor editor:
                     return $"<{Name(editor, editor.Placeholder)}> = \"{editor.Text}\"";
                 case SearchBar search:
@@ -322,6 +360,10 @@ namespace Device
 
         private static string Name(VisualElement element, string fallback) => element.AutomationId ?? fallback;
 
+        /// <summary>The drawable at the end of an entry's native field, where a show/hide eye sits.</summary>
+        private static Android.Graphics.Drawables.Drawable EyeOf(Entry entry) =>
+            (NativeViews.Find(entry) as Android.Widget.EditText)?.GetCompoundDrawables()[2];
+
         private static bool IsHidden(Entry entry)
         {
             if (!entry.IsPassword)
@@ -354,6 +396,13 @@ namespace Device
                 yield return child;
                 if (child is ListView)
                     continue;
+                if (child is TableView table)
+                {
+                    foreach (var viewCell in table.Root.SelectMany(section => section).OfType<ViewCell>())
+                        foreach (var descendant in new Element[] { viewCell.View }.Concat(VisibleDescendants(viewCell.View)))
+                            yield return descendant;
+                    continue;
+                }
                 foreach (var descendant in VisibleDescendants(child))
                     yield return descendant;
             }
@@ -388,6 +437,16 @@ namespace Device
                 ((IMenuItemController)toolbarItem).Activate();
                 return null;
             }
+            if (target.EndsWith(" eye"))
+            {
+                var field = Visible().OfType<Entry>().FirstOrDefault(e => Key(e) == target.Substring(0, target.Length - 4));
+                if (field != null && EyeOf(field) != null)
+                {
+                    var native = (Android.Widget.EditText)NativeViews.Find(field);
+                    native.DispatchTouchEvent(new Android.Views.MotionEvent(Android.Views.MotionEventActions.Up, native.Width - 1, native.Right - 1));
+                    return null;
+                }
+            }
             var carousel = Visible().OfType<Xamarin.Forms.CarouselView>().FirstOrDefault();
             if (carousel != null && target.StartsWith("page ") && int.TryParse(target.Substring(5), out var page))
             {
@@ -405,6 +464,23 @@ namespace Device
                             list.NotifyRowTapped(index, cell);
                         else
                             list.NotifyRowTapped(group, index, cell);
+                        return null;
+                    }
+                }
+            }
+            foreach (var table in Visible().OfType<TableView>())
+            {
+                foreach (var cell in table.Root.SelectMany(section => section))
+                {
+                    if (cell is TextCell textCell && string.Equals(textCell.Text, target, StringComparison.CurrentCultureIgnoreCase)
+                        || cell is SwitchCell switchCell && string.Equals(switchCell.Text, target, StringComparison.CurrentCultureIgnoreCase))
+                    {
+                        if (!cell.IsEnabled)
+                            return $"\"{target}\" is disabled";
+                        if (cell is SwitchCell toggleCell)
+                            toggleCell.On = !toggleCell.On;
+                        else
+                            ((ITableViewController)table).Model.RowSelected(cell);
                         return null;
                     }
                 }
@@ -494,6 +570,16 @@ namespace Device
                         (entry as Entry)?.SendCompleted();
                         break;
                 }
+                return null;
+            }
+            foreach (var cell in Visible().OfType<TableView>().SelectMany(t => t.Root.SelectMany(section => section)).OfType<EntryCell>())
+            {
+                if (cell.Label == null || !rest.StartsWith(cell.Label + " ", StringComparison.CurrentCultureIgnoreCase) && !string.Equals(rest, cell.Label, StringComparison.CurrentCultureIgnoreCase))
+                    continue;
+                if (!cell.IsEnabled)
+                    return $"\"{cell.Label}\" is disabled";
+                cell.Text = rest.Length > cell.Label.Length ? rest.Substring(cell.Label.Length + 1) : "";
+                cell.SendCompleted();
                 return null;
             }
             if (prompt != null)

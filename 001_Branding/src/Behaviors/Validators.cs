@@ -7,14 +7,20 @@ namespace Branding.Behaviors
 {
     /// <summary>
     /// Checks the control it is attached to each time its value changes; IsValid is bindable and
-    /// IsValidChanged tells when it flips.
+    /// IsValidChanged tells when it flips. An error message given by the caller (a server's answer)
+    /// makes the value invalid until it is changed.
     /// </summary>
     public abstract class ValidatorBehavior<T> : Behavior<T>, IValidator where T : BindableObject
     {
         public static readonly BindableProperty IsValidProperty = BindableProperty.Create(nameof(IsValid), typeof(bool), typeof(ValidatorBehavior<T>), false,
             propertyChanged: (bindable, oldValue, newValue) => ((ValidatorBehavior<T>)bindable).IsValidChanged?.Invoke(bindable, EventArgs.Empty));
 
-        public static readonly BindableProperty ErrorMessageProperty = BindableProperty.Create(nameof(ErrorMessage), typeof(string), typeof(ValidatorBehavior<T>));
+        public static readonly BindableProperty ErrorMessageProperty = BindableProperty.Create(nameof(ErrorMessage), typeof(string), typeof(ValidatorBehavior<T>),
+            propertyChanged: (bindable, oldValue, newValue) =>
+            {
+                if (newValue != null)
+                    ((ValidatorBehavior<T>)bindable).IsValid = false;
+            });
 
         public event EventHandler IsValidChanged;
 

@@ -123,15 +123,20 @@ namespace Branding.Models
         public string DonationButtonLabel { get; }
     }
 
-    /// <summary>Two shortcuts of the home page side by side; the second slot may stay empty.</summary>
-    public class HomeShortcut
+    /// <summary>
+    /// Two shortcuts of the home page side by side; the second slot may stay empty. Its slots are
+    /// filled after the row is shown, so each change is notified.
+    /// </summary>
+    public class HomeShortcut : ObservableObject
     {
-        public string Label1 { get; set; }
-        public string Value1 { get; set; }
-        public string Tag1 { get; set; }
-        public string Label2 { get; set; }
-        public string Value2 { get; set; }
-        public string Tag2 { get; set; }
+        private string label1, value1, tag1, label2, value2, tag2;
+
+        public string Label1 { get => label1; set => Set(ref label1, value); }
+        public string Value1 { get => value1; set => Set(ref value1, value); }
+        public string Tag1 { get => tag1; set => Set(ref tag1, value); }
+        public string Label2 { get => label2; set => Set(ref label2, value); }
+        public string Value2 { get => value2; set => Set(ref value2, value); }
+        public string Tag2 { get => tag2; set => Set(ref tag2, value); }
         public RelayCommand<string> ShortcutCommand { get; set; }
     }
 

@@ -10,13 +10,22 @@ namespace Branding.Views
         {
             InitializeComponent();
 
-            ShortcutsPresenter.ItemTemplate = new DataTemplate(CreateShortcutPairTemplate);
-            VouchersPresenter.ItemTemplate = new DataTemplate(CreateItemTemplate);
-            OffersPresenter.ItemTemplate = new OfferTemplateSelector(App.BuildCouponDataTemplate(), App.Instance.CreateLockedItemTemplate());
-            AdvantagesPresenter.ItemTemplate = new DataTemplate(CreateItemTemplate);
-            GamesPresenter.ItemTemplate = new DataTemplate(LoadTileTemplate);
-            NewsPresenter.ItemTemplate = new DataTemplate(LoadListItemTemplate);
+            ShortcutsPresenter.ItemTemplate = Template(CreateShortcutPairTemplate);
+            VouchersPresenter.ItemTemplate = Template(CreateItemTemplate);
+            var lockedOffer = App.Instance.CreateLockedItemTemplate();
+            OffersPresenter.ItemTemplate = new OfferTemplateSelector(App.BuildCouponDataTemplate(), Template(() => (View)lockedOffer.CreateContent()));
+            AdvantagesPresenter.ItemTemplate = Template(CreateItemTemplate);
+            GamesPresenter.ItemTemplate = Template(LoadTileTemplate);
+            NewsPresenter.ItemTemplate = Template(LoadListItemTemplate);
         }
+
+        /// <summary>A template of code-built views, each in its own name scope as XAML templates are.</summary>
+        private static DataTemplate Template(Func<View> build) => new DataTemplate(() =>
+        {
+            var view = build();
+            Xamarin.Forms.Internals.NameScope.SetNameScope(view, new Xamarin.Forms.Internals.NameScope());
+            return view;
+        });
 
         /// <summary>An offer the member can afford gets the coupon tile, any other the locked one.</summary>
         private class OfferTemplateSelector : DataTemplateSelector

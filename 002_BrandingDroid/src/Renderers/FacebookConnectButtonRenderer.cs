@@ -12,6 +12,7 @@ using Java.Lang;
 using Org.Json;
 using System.Windows.Input;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(FacebookConnectButton), typeof(FacebookConnectButtonRenderer))]
 namespace Branding.Droid.Renderers
 {
     public class FacebookConnectButtonRenderer : ViewRenderer<FacebookConnectButton, LoginButton>
@@ -98,7 +99,7 @@ namespace Branding.Droid.Renderers
                 profile.TokenForBusiness = jsonObject.GetString("token_for_business");
                 var avatarData = jsonObject.GetJSONObject("picture").GetJSONObject("data");
 
-                if (avatarData.GetBoolean("is_silhouette"))
+                if (!avatarData.GetBoolean("is_silhouette"))
                 {
                     profile.AvatarUrl = avatarData.GetString("url");
                 }
