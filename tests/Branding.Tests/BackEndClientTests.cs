@@ -18,20 +18,7 @@ namespace Tests
 
         public BackEndClientTests() => ServerFixture.EnsureStarted();
 
-        /// <summary>Signs up a new member (100 welcome points) and logs in as it.</summary>
-        private static async Task<OAuth2UsernamePasswordAuthenticationProvider> NewMember()
-        {
-            var login = $"user{Guid.NewGuid():N}@example.com";
-            var signUp = new VeldetixSignUpInformation();
-            signUp.ExternalId.Login = login;
-            signUp.ExternalId.Password = "Secret123";
-            signUp.AdditionalData["firstName"] = "Léa";
-            signUp.AdditionalData["lastName"] = "Roux";
-            signUp.AdditionalData["email"] = login;
-            signUp.AdditionalData["store"] = "PARIS02";
-            await new LoyaltyService(Config.LoyaltyUrl, ServerFixture.Client(), null).SignUp(signUp);
-            return ServerFixture.Member(login, "Secret123");
-        }
+        private static async Task<OAuth2UsernamePasswordAuthenticationProvider> NewMember() => (await ServerFixture.NewMember()).Provider;
 
         [Fact]
         public async Task TokenGrants_ClientReachesSdkRoutesAndMemberReachesHisOwn()
