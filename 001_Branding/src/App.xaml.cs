@@ -59,6 +59,10 @@ namespace Branding
 
             InitializeComponent();
 
+            // App.xaml's list templates bind another data model; these builders bind the app's items.
+            Resources["OfferTemplate"] = new DataTemplate(CreateItemCardCell);
+            Resources["ActualVoucherTemplate"] = Resources["UsedVoucherTemplate"] = Resources["ExpiredVoucherTemplate"] = new DataTemplate(LoadDataTemplate);
+
             AppCenter.Initialize();
 
             MainPage = new NavigationPage(new ContentPage());

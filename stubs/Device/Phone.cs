@@ -145,7 +145,7 @@ namespace Device
             var leaf = chain.LastOrDefault(p => !(p is NavigationPage || p is MasterDetailPage) && !IsMaster(p, chain));
             if (leaf == null)
                 return "(" + Android.App.Activity.Current.GetType().Name + ")\n";
-            text.AppendLine($"== {leaf.Title} ==");
+            text.AppendLine($"== {(leaf.Parent is TabbedPage tabbed ? tabbed.Title : leaf.Title)} ==");
             if (System.Environment.GetEnvironmentVariable("DEVICE_TRACE") != null)
                 text.AppendLine("chain: " + string.Join(" > ", chain.Select(p => p.GetType().Name)));
             var toolbar = leaf.ToolbarItems.Select(t => $"[{t.Text}]").ToList();
@@ -153,6 +153,9 @@ namespace Device
                 toolbar.Insert(0, "[menu]");
             if (toolbar.Count > 0)
                 text.AppendLine("toolbar: " + string.Join(" ", toolbar));
+            var tabs = chain.OfType<TabbedPage>().LastOrDefault();
+            if (tabs != null)
+                text.AppendLine("tabs: " + string.Join(" ", tabs.Children.Select(t => t == tabs.CurrentPage ? $"[{t.Title}]*" : $"[{t.Title}]")));
             Write(text, leaf, "");
             var master = chain.OfType<MasterDetailPage>().FirstOrDefault(m => m.IsPresented)?.Master;
             if (master != null)
@@ -344,6 +347,8 @@ namespace Device
                     return $"(page {carousel.Position + 1} of {count}: " + string.Join(" ", Enumerable.Range(1, count).Select(i => $"[page {i}]")) + ")";
                 case ActivityIndicator busy when busy.IsRunning:
                     return "(busy)";
+                case ZXing.Net.Mobile.Forms.ZXingBarcodeImageView barcode:
+                    return barcode.Png == null ? "(no barcode)" : $"(barcode {barcode.BarcodeFormat}: {barcode.BarcodeValue})";
                 case Image image when image.Source is StreamImageSource:
                     return "(picture)";
                 default:
@@ -429,6 +434,12 @@ namespace Device
             if (target == "menu" && masterDetail != null)
             {
                 masterDetail.IsPresented = true;
+                return null;
+            }
+            var tab = chain.OfType<TabbedPage>().LastOrDefault()?.Children.FirstOrDefault(t => string.Equals(t.Title, target, StringComparison.CurrentCultureIgnoreCase));
+            if (tab != null)
+            {
+                ((TabbedPage)tab.Parent).CurrentPage = tab;
                 return null;
             }
             var toolbarItem = leafPage?.ToolbarItems.FirstOrDefault(t => string.Equals(t.Text, target, StringComparison.CurrentCultureIgnoreCase));

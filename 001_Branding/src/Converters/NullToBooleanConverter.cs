@@ -9,11 +9,12 @@ namespace Branding.Converters
         #region Methods ( IValueConverter )
 
         /// <summary>
-        /// Returns true for any non-null value, including an empty string or zero.
+        /// Returns true for any non-null value, including an empty string or zero; the parameter
+        /// "inverse" (any case) flips it.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return value != null;
+            return (value != null) != "inverse".Equals(parameter as string, StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>
