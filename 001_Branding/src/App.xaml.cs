@@ -84,6 +84,14 @@ namespace Branding
 
         public void SetRootPage(Page page) => MainPage = page;
 
+        /// <summary>A link to the app: "charities/{id}", from the programme's page of charities, opens that charity.</summary>
+        protected override async void OnAppLinkRequestReceived(Uri uri)
+        {
+            base.OnAppLinkRequestReceived(uri);
+            if (uri.Host == "charities" && uri.Segments.Length > 1)
+                await PushViewAsync(new Views.Donations.CharityView { BindingContext = new ViewModels.Donations.CharityViewModel(uri.Segments[1].Trim('/')) });
+        }
+
         public Task PushViewAsync(Page page) => CreateRootNavigationPage(page);
 
         public Task PopViewAsync() => PopNavigation();

@@ -146,8 +146,6 @@ namespace Device
             if (leaf == null)
                 return "(" + Android.App.Activity.Current.GetType().Name + ")\n";
             text.AppendLine($"== {(leaf.Parent is TabbedPage tabbed ? tabbed.Title : leaf.Title)} ==");
-            if (System.Environment.GetEnvironmentVariable("DEVICE_TRACE") != null)
-                text.AppendLine("chain: " + string.Join(" > ", chain.Select(p => p.GetType().Name)));
             var toolbar = leaf.ToolbarItems.Select(t => $"[{t.Text}]").ToList();
             if (chain.OfType<MasterDetailPage>().Any() && NavigationPage.GetHasNavigationBar(leaf))
                 toolbar.Insert(0, "[menu]");
@@ -337,7 +335,7 @@ namespace Device
                     return $"<{Name(date, "Date")}> = {(date is Branding.Controls.NullableDatePicker nullable && nullable.NullableDate == null ? "(none)" : date.Date.ToString("yyyy-MM-dd"))}";
                 case Label label:
                     var text = label.FormattedText?.ToString() ?? label.Text;
-                    return string.IsNullOrEmpty(text) ? null : text;
+                    return string.IsNullOrWhiteSpace(text) ? null : text;
                 case Branding.Controls.ToggleButton toggleButton:
                     return $"[{toggleButton.Text}] ({(toggleButton.IsToggled ? "on" : "off")})";
                 case WebView web:

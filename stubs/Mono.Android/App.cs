@@ -215,6 +215,8 @@ namespace Android.Content
     {
         public const string ActionMediaScannerScanFile = "android.intent.action.MEDIA_SCANNER_SCAN_FILE";
         public const string ActionView = "android.intent.action.VIEW";
+        public const string CategoryDefault = "android.intent.category.DEFAULT";
+        public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
 
         public Intent(Context context, Type type) => Component = type;
 
