@@ -21,7 +21,7 @@ namespace Device
 {
     public class Phone
     {
-        private static readonly TimeSpan Settle = TimeSpan.FromMilliseconds(150);
+        private static readonly TimeSpan Settle = TimeSpan.FromMilliseconds(300);
         private readonly System.Reflection.Assembly app = typeof(Branding.Droid.MainActivity).Assembly;
         private readonly Dictionary<object, View> carouselItems = new Dictionary<object, View>();
 
@@ -79,20 +79,34 @@ namespace Device
             var verb = command.Split(' ')[0];
             var rest = command.Substring(verb.Length).Trim();
             string problem = null;
-            OnMainThread(() =>
+            // Like a user, the phone waits a moment for what it is told to act on to show.
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            do
             {
-                switch (verb)
+                if (problem != null)
                 {
-                    case "tap": problem = Tap(rest); break;
-                    case "type": problem = Type(rest); break;
-                    case "answer": problem = Platform.Answer(rest, promptText) ? null : $"no open dialog has the button \"{rest}\""; promptText = null; break;
-                    case "back": Android.App.Activity.Current?.OnBackPressed(); break;
-                    case "open": problem = Open(rest); break;
-                    case "push": Firebase.Messaging.FirebaseMessagingService.Deliver(app, new Firebase.Messaging.RemoteMessage("device", rest, null)); break;
-                    case "screen": break;
-                    default: problem = $"unknown command \"{verb}\""; break;
+                    Thread.Sleep(100);
+                    Pump();
                 }
-            });
+                problem = null;
+                OnMainThread(() =>
+                {
+                    switch (verb)
+                    {
+                        case "tap": problem = Tap(rest); break;
+                        case "type": problem = Type(rest); break;
+                        case "answer": problem = Platform.Answer(rest, promptText) ? null : $"no open dialog has the button \"{rest}\""; break;
+                        case "back": Android.App.Activity.Current?.OnBackPressed(); break;
+                        case "open": problem = Open(rest); break;
+                        case "push": Firebase.Messaging.FirebaseMessagingService.Deliver(app, new Firebase.Messaging.RemoteMessage("device", rest, null)); break;
+                        case "screen": break;
+                        default: problem = $"unknown command \"{verb}\""; break;
+                    }
+                });
+            }
+            while (problem != null && problem.StartsWith("no") && watch.Elapsed < TimeSpan.FromSeconds(5));
+            if (verb == "answer")
+                promptText = null;
             Pump();
             return (problem == null ? "" : "! " + problem + "\n") + Screen();
         }
@@ -317,7 +331,7 @@ namespace Device
             switch (element)
             {
                 case Button button:
-                    var caption = string.IsNullOrEmpty(button.Text) ? ((Platform.GetRenderer(button) as IVisualElementRenderer)?.NativeView as Android.Widget.TextView)?.Text : button.Text;
+                    var caption = string.IsNullOrEmpty(button.Text) ? ((Platform.GetRenderer(button) as IVisualElementRenderer)?.NativeView as Android.Widget.TextView)?.Text ?? (button.ImageSource as FileImageSource)?.File : button.Text;
                     return $"[{caption}]" + (button.IsEnabled ? "" : " (disabled)");
                 case Entry entry:
                     return $"<{Name(entry, entry.Placeholder)}> = \"{(IsHidden(entry) ? new string('•', entry.Text?.Length ?? 0) : entry.Text)}\""
@@ -338,6 +352,9 @@ namespace Device
                     return string.IsNullOrWhiteSpace(text) ? null : text;
                 case Branding.Controls.ToggleButton toggleButton:
                     return $"[{toggleButton.Text}] ({(toggleButton.IsToggled ? "on" : "off")})";
+                case Xamarin.Forms.Maps.Map map:
+                    var region = map.VisibleRegion == null ? "" : FormattableString.Invariant($"; around {map.VisibleRegion.Center.Latitude:0.####},{map.VisibleRegion.Center.Longitude:0.####} within {map.VisibleRegion.Radius.Meters:0} m");
+                    return $"(map: {string.Join(", ", map.Pins.Select(p => p.Label))}{region})";
                 case WebView web:
                     return $"(web page: {(web.Source as UrlWebViewSource)?.Url})";
                 case Xamarin.Forms.CarouselView carousel:
@@ -416,7 +433,7 @@ namespace Device
             string text = null;
             switch (element)
             {
-                case Button button: text = button.Text; break;
+                case Button button: text = string.IsNullOrEmpty(button.Text) ? (button.ImageSource as FileImageSource)?.File : button.Text; break;
                 case Label label: text = label.FormattedText?.ToString() ?? label.Text; break;
                 case Branding.Controls.ToggleButton toggle: text = toggle.Text; break;
             }
@@ -462,11 +479,20 @@ namespace Device
                 carousel.Position = page - 1;
                 return null;
             }
+            var parts = target.Split(new[] { " / " }, StringSplitOptions.None);
             foreach (var list in Visible().OfType<ListView>())
             {
                 foreach (var (group, index, cell) in Items(list))
                 {
-                    var row = cell is ViewCell viewCell ? VisibleDescendants(viewCell.View).Concat(new[] { viewCell.View }) : Enumerable.Empty<Element>();
+                    var row = cell is ViewCell viewCell ? new Element[] { viewCell.View }.Concat(VisibleDescendants(viewCell.View)).ToList() : new List<Element>();
+                    if (parts.Length == 2 && row.Any(e => Matches(e, parts[0])) && row.OfType<Button>().FirstOrDefault(b => Matches(b, parts[1])) is Button inRow
+                        || row.OfType<Button>().FirstOrDefault(b => Matches(b, target)) is Button rowButton && (inRow = rowButton) != null)
+                    {
+                        if (!inRow.IsEnabled)
+                            return $"\"{target}\" is disabled";
+                        ((IButtonController)inRow).SendClicked();
+                        return null;
+                    }
                     if (row.Any(e => Matches(e, target)) || (cell is TextCell textCell && textCell.Text == target))
                     {
                         if (group < 0)
@@ -494,7 +520,10 @@ namespace Device
                     }
                 }
             }
-            var element = Visible().FirstOrDefault(e => Matches(e, target));
+            var nth = System.Text.RegularExpressions.Regex.Match(target, @"^(.*) #(\d+)$");
+            var element = nth.Success
+                ? Visible().Where(e => Matches(e, nth.Groups[1].Value)).ElementAtOrDefault(int.Parse(nth.Groups[2].Value) - 1)
+                : Visible().FirstOrDefault(e => Matches(e, target));
             if (element == null)
                 return $"nothing on the screen reads \"{target}\"";
             if (element is VisualElement visual && !visual.IsEnabled)

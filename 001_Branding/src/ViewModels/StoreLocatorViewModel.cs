@@ -151,7 +151,7 @@ namespace Branding.ViewModels
 
                 // Selection moves only after the service call succeeds, so a failed save leaves
                 // the previous preferred store marked.
-                var oldPreferedStore = Stores.FirstOrDefault(s => s.IsSelected);
+                var oldPreferedStore = storeList.FirstOrDefault(s => s.IsSelected);
                 if (oldPreferedStore != null) oldPreferedStore.IsSelected = false;
                 store.IsSelected = true;
             }
