@@ -63,6 +63,7 @@ namespace Branding
                 {
                     var detail = new BrandingNavigationPage(newPage);
                     detail.Popped += OnPagePopped;
+                    detail.PoppedToRoot += OnPagePopped;
                     Detail = detail;
                 }
                 
@@ -72,8 +73,8 @@ namespace Branding
 
         private void OnPagePopped(object sender, NavigationEventArgs e)
         {
-            // After going back, track the page now on top, so that choosing the popped view again
-            // creates it anew.
+            // After going back (one page or to the root), track the page now on top, so that
+            // choosing the popped view again creates it anew.
             currentPageType = ((NavigationPage)Detail).CurrentPage?.GetType();
         }
         #endregion

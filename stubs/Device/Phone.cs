@@ -98,7 +98,7 @@ namespace Device
                         case "answer": problem = Platform.Answer(rest, promptText) ? null : $"no open dialog has the button \"{rest}\""; break;
                         case "back": Android.App.Activity.Current?.OnBackPressed(); break;
                         case "open": problem = Open(rest); break;
-                        case "push": Firebase.Messaging.FirebaseMessagingService.Deliver(app, new Firebase.Messaging.RemoteMessage("device", rest, null)); break;
+                        case "push": Firebase.Messaging.FirebaseMessagingService.Deliver(app, new Firebase.Messaging.RemoteMessage("device", rest, null)).Wait(); break;
                         case "screen": break;
                         default: problem = $"unknown command \"{verb}\""; break;
                     }
@@ -160,7 +160,7 @@ namespace Device
             if (leaf == null)
                 return "(" + Android.App.Activity.Current.GetType().Name + ")\n";
             text.AppendLine($"== {(leaf.Parent is TabbedPage tabbed ? tabbed.Title : leaf.Title)} ==");
-            var toolbar = leaf.ToolbarItems.Select(t => $"[{t.Text}]").ToList();
+            var toolbar = ToolbarItems(leaf).Select(t => $"[{t.Text}]").ToList();
             if (chain.OfType<MasterDetailPage>().Any() && NavigationPage.GetHasNavigationBar(leaf))
                 toolbar.Insert(0, "[menu]");
             if (toolbar.Count > 0)
@@ -205,6 +205,10 @@ namespace Device
             Crashes.Clear();
             return text.ToString();
         }
+
+        /// <summary>The page's toolbar items, with those of the tabbed page that holds it.</summary>
+        private static IEnumerable<ToolbarItem> ToolbarItems(Page page) =>
+            page == null ? Enumerable.Empty<ToolbarItem>() : (page.Parent is TabbedPage tabs ? tabs.ToolbarItems : Enumerable.Empty<ToolbarItem>()).Concat(page.ToolbarItems);
 
         private static bool IsMaster(Page page, IReadOnlyList<Page> chain) => chain.OfType<MasterDetailPage>().Any(m => m.Master == page);
 
@@ -332,7 +336,7 @@ namespace Device
             {
                 case Button button:
                     var caption = string.IsNullOrEmpty(button.Text) ? ((Platform.GetRenderer(button) as IVisualElementRenderer)?.NativeView as Android.Widget.TextView)?.Text ?? (button.ImageSource as FileImageSource)?.File : button.Text;
-                    return $"[{caption}]" + (button.IsEnabled ? "" : " (disabled)");
+                    return $"[{caption ?? "button"}]" + (button.IsEnabled ? "" : " (disabled)");
                 case Entry entry:
                     return $"<{Name(entry, entry.Placeholder)}> = \"{(IsHidden(entry) ? new string('•', entry.Text?.Length ?? 0) : entry.Text)}\""
                            + (EyeOf(entry) != null ? " [eye]" : "") + (entry.IsEnabled ? "" : " (disabled)");
@@ -433,7 +437,7 @@ namespace Device
             string text = null;
             switch (element)
             {
-                case Button button: text = string.IsNullOrEmpty(button.Text) ? (button.ImageSource as FileImageSource)?.File : button.Text; break;
+                case Button button: text = string.IsNullOrEmpty(button.Text) ? (button.ImageSource as FileImageSource)?.File ?? "button" : button.Text; break;
                 case Label label: text = label.FormattedText?.ToString() ?? label.Text; break;
                 case Branding.Controls.ToggleButton toggle: text = toggle.Text; break;
             }
@@ -457,7 +461,7 @@ namespace Device
                 ((TabbedPage)tab.Parent).CurrentPage = tab;
                 return null;
             }
-            var toolbarItem = leafPage?.ToolbarItems.FirstOrDefault(t => string.Equals(t.Text, target, StringComparison.CurrentCultureIgnoreCase));
+            var toolbarItem = ToolbarItems(leafPage).FirstOrDefault(t => string.Equals(t.Text, target, StringComparison.CurrentCultureIgnoreCase));
             if (toolbarItem != null)
             {
                 ((IMenuItemController)toolbarItem).Activate();

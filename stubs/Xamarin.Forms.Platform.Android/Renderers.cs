@@ -66,6 +66,30 @@ namespace Xamarin.Forms.Platform.Android
         protected void SetNativeControl(TNativeView control) => Control = control;
     }
 
+    public class PageRenderer : global::Android.Views.ViewGroup, IVisualElementRenderer
+    {
+        public PageRenderer() : base(Forms.Context)
+        {
+        }
+
+        public Page Element { get; private set; }
+
+        VisualElement IVisualElementRenderer.Element => Element;
+
+        global::Android.Views.View IVisualElementRenderer.NativeView => this;
+
+        public void SetElement(VisualElement element)
+        {
+            var old = Element;
+            Element = (Page)element;
+            OnElementChanged(new ElementChangedEventArgs<Page>(old, Element));
+        }
+
+        protected virtual void OnElementChanged(ElementChangedEventArgs<Page> e)
+        {
+        }
+    }
+
     public class NavigationRenderer : global::Android.Views.ViewGroup
     {
         public NavigationRenderer() : base(Forms.Context)
