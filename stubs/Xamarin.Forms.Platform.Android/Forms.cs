@@ -182,8 +182,43 @@ namespace Xamarin.Forms.Platform.Android
                     renderer.SetElement(visual);
                 }
             }
+            if (visual is WebView web)
+                web.PropertyChanged += (sender, e) =>
+                {
+                    if (e.PropertyName == WebView.SourceProperty.PropertyName && web.Source is UrlWebViewSource page)
+                        Browse(web, page.Url);
+                };
             if (visual.Effects.Count > 0)
                 ((IElementController)visual).EffectControlProvider = new EffectControlProvider(visual);
+        }
+
+        private static readonly HttpClient browser = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
+
+        /// <summary>A web view loads a page: it tells where it goes, and follows the server's redirects.</summary>
+        private static async void Browse(WebView web, string url)
+        {
+            var controller = (IWebViewController)web;
+            for (var hops = 0; url != null && hops < 10; hops++)
+            {
+                var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, new UrlWebViewSource { Url = url }, url);
+                controller.SendNavigating(navigating);
+                if (navigating.Cancel || !url.StartsWith("http"))
+                    return;
+                try
+                {
+                    using (var response = await browser.GetAsync(url))
+                    {
+                        var next = response.Headers.Location;
+                        controller.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, new UrlWebViewSource { Url = url }, url, response.IsSuccessStatusCode || next != null ? WebNavigationResult.Success : WebNavigationResult.Failure));
+                        url = next == null ? null : new Uri(new Uri(url), next).ToString();
+                    }
+                }
+                catch (HttpRequestException)
+                {
+                    controller.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, new UrlWebViewSource { Url = url }, url, WebNavigationResult.Failure));
+                    return;
+                }
+            }
         }
 
         /// <summary>Recomputes the pages on screen and sends Disappearing, then Appearing, for the difference.</summary>
