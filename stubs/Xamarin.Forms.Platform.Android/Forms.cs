@@ -29,8 +29,6 @@ namespace Xamarin.Forms
 
     public static class Forms
     {
-        public static bool IsInitialized { get; private set; }
-
         public static Android.Content.Context Context { get; private set; }
 
         public static void Init(Android.Content.Context activity, Bundle bundle)
@@ -45,7 +43,6 @@ namespace Xamarin.Forms
             DependencyService.Register<IDeserializer, MemoryDeserializer>();
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
             Platform.Android.Platform.Reset();
-            IsInitialized = true;
         }
     }
 }

@@ -21,6 +21,21 @@ namespace Branding.ViewModels
         public const string MyHobbies = "MyHobbies";
 
         /// <summary>
+        /// Whether an item with these hobbies passes the filter. Null, empty or NoFilter passes
+        /// every item; MyHobbies keeps an item when at least one of its hobbies is among the
+        /// person's hobbies (with no saved hobbies, nothing matches); any other value is a single
+        /// hobby id.
+        /// </summary>
+        public static bool IsInFilter(string hobbyIdFilter, IEnumerable<string> hobbies)
+        {
+            if (string.IsNullOrEmpty(hobbyIdFilter) || hobbyIdFilter == NoFilter)
+                return true;
+            if (hobbyIdFilter == MyHobbies)
+                return App.Instance.PersonManager.Person.Hobbies != null && hobbies.Intersect(App.Instance.PersonManager.Person.Hobbies).Any();
+            return hobbies.Contains(hobbyIdFilter);
+        }
+
+        /// <summary>
         /// Leaves Hobbies null, so OnLoad fetches them from the customer master service instead.
         /// </summary>
         protected AbstractFilterViewModel()

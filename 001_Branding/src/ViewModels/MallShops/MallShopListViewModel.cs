@@ -47,24 +47,8 @@ namespace Branding.ViewModels.MallShops
         {
             var provider = App.Instance.AuthenticationProvider ?? App.Instance.SDKAuthenticationProvider;
             var service = new EndUserMallShopsService(Dordatro.Mobile.Configuration.Instance.MallShopsUrl, provider, App.Instance.PerformanceCollector);
-            mallShops = (await service.GetMallShopsWithCurrentNews()).Where(IsInFilter).ToList();
+            mallShops = (await service.GetMallShopsWithCurrentNews()).Where(s => AbstractFilterViewModel.IsInFilter(HobbyIdFilter, s.Hobbies ?? Enumerable.Empty<string>())).ToList();
             Search(searchTerm);
-        }
-
-        /// <summary>NoFilter shows every shop, MyHobbies those sharing a hobby with the member, else those of the one hobby.</summary>
-        private bool IsInFilter(MallShop mallShop)
-        {
-            var hobbies = mallShop.Hobbies ?? Enumerable.Empty<string>();
-            switch (HobbyIdFilter)
-            {
-                case null:
-                case AbstractFilterViewModel.NoFilter:
-                    return true;
-                case AbstractFilterViewModel.MyHobbies:
-                    return hobbies.Intersect(App.Instance.PersonManager?.Person?.Hobbies ?? Enumerable.Empty<string>()).Any();
-                default:
-                    return hobbies.Contains(HobbyIdFilter);
-            }
         }
 
         /// <summary>Keeps the shops whose name holds the term, whatever its case; a blank term keeps them all.</summary>

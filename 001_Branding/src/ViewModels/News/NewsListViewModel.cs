@@ -73,34 +73,7 @@ namespace Branding.ViewModels.News
 
         private IEnumerable<Dordatro.Mobile.MallShops.News> GetFilteredNews()
         {
-            var filteredNews = new List<Dordatro.Mobile.MallShops.News>();
-
-            // Null, empty or "NoFilter" shows every item; "MyHobbies" matches against the person's
-            // own hobbies; any other value is treated as a single hobby id.
-            if (!string.IsNullOrEmpty(HobbyIdFilter) && HobbyIdFilter != "NoFilter")
-            {
-                foreach (var news in NewsList)
-                {
-                    if (HobbyIdFilter == "MyHobbies")
-                    {
-                        // An item is kept when at least one publisher hobby is among the person's
-                        // hobbies; with no saved hobbies, nothing matches.
-                        if (App.Instance.PersonManager.Person.Hobbies != null && news.publisherHobbies.Intersect(App.Instance.PersonManager.Person.Hobbies).Count() > 0)
-                            filteredNews.Add(news);
-                    }
-                    else
-                    {
-                        if (news.publisherHobbies.Contains(HobbyIdFilter))
-                            filteredNews.Add(news);
-                    }
-                }
-            }
-            else
-            {
-                filteredNews = NewsList.ToList();
-            }
-
-            return filteredNews;
+            return NewsList.Where(news => AbstractFilterViewModel.IsInFilter(HobbyIdFilter, news.publisherHobbies)).ToList();
         }
 
         private void ShowNewsDetail(Dordatro.Mobile.MallShops.News news)
