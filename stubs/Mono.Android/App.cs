@@ -41,7 +41,6 @@ namespace Android.App
         public string[] Actions { get; }
         public string[] Categories { get; set; }
         public string DataScheme { get; set; }
-        public string DataHost { get; set; }
     }
 
     public static class Application
@@ -125,20 +124,13 @@ namespace Android.App
 
     public class PendingIntent
     {
-        private PendingIntent(Intent intent) => Intent = intent;
-
-        public Intent Intent { get; }
-
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(intent);
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent();
     }
 
     public class Notification
     {
-        public int SmallIcon { get; private set; }
         public string ContentTitle { get; private set; }
         public string ContentText { get; private set; }
-        public bool AutoCancel { get; private set; }
-        public PendingIntent ContentIntent { get; private set; }
 
         public class Builder
         {
@@ -148,11 +140,11 @@ namespace Android.App
             {
             }
 
-            public Builder SetSmallIcon(int icon) { notification.SmallIcon = icon; return this; }
+            public Builder SetSmallIcon(int icon) => this;
             public Builder SetContentTitle(string title) { notification.ContentTitle = title; return this; }
             public Builder SetContentText(string text) { notification.ContentText = text; return this; }
-            public Builder SetAutoCancel(bool autoCancel) { notification.AutoCancel = autoCancel; return this; }
-            public Builder SetContentIntent(PendingIntent intent) { notification.ContentIntent = intent; return this; }
+            public Builder SetAutoCancel(bool autoCancel) => this;
+            public Builder SetContentIntent(PendingIntent intent) => this;
             public Notification Build() => notification;
         }
     }
@@ -315,8 +307,6 @@ namespace Android.Net
         public static Uri Parse(string uri) => new Uri(uri);
 
         public static Uri FromFile(Java.IO.File file) => new Uri("file://" + file.AbsolutePath);
-
-        public string Scheme => uri.Split(':')[0];
 
         public override string ToString() => uri;
     }

@@ -1,7 +1,6 @@
 // Stand-in for Android.Graphics: bitmaps hold their pixels (or the encoded picture they were
-// decoded from) and compress to PNG for real; drawing calls are kept by the canvas.
+// decoded from) and compress to PNG for real; like a renderer, the canvas draws nothing.
 using System;
-using System.Collections.Generic;
 using System.IO;
 
 namespace Android.Graphics
@@ -49,16 +48,7 @@ namespace Android.Graphics
     {
         public RectF(Rect rect)
         {
-            Left = rect.Left;
-            Top = rect.Top;
-            Right = rect.Right;
-            Bottom = rect.Bottom;
         }
-
-        public float Left { get; }
-        public float Top { get; }
-        public float Right { get; }
-        public float Bottom { get; }
     }
 
     public class Shader : Java.Lang.Object
@@ -70,10 +60,7 @@ namespace Android.Graphics
     {
         public LinearGradient(float x0, float y0, float x1, float y1, Color color0, Color color1, TileMode tile)
         {
-            Colors = new[] { color0, color1 };
         }
-
-        public Color[] Colors { get; }
     }
 
     public class Paint : Java.Lang.Object
@@ -83,47 +70,32 @@ namespace Android.Graphics
         public bool Dither { get; set; }
         public bool AntiAlias { get; set; }
         public Color Color { get; set; }
-        public Shader Shader { get; private set; }
-        public Style PaintStyle { get; private set; }
 
-        public Shader SetShader(Shader shader) => Shader = shader;
+        public Shader SetShader(Shader shader) => shader;
 
-        public void SetStyle(Style style) => PaintStyle = style;
+        public void SetStyle(Style style)
+        {
+        }
     }
 
     public class Path : Java.Lang.Object
     {
         public enum Direction { Cw, Ccw }
 
-        public RectF Bounds { get; private set; }
-        public float[] Radii { get; private set; }
-
         public void AddRoundRect(RectF rect, float[] radii, Direction direction)
         {
-            Bounds = rect;
-            Radii = radii;
         }
     }
 
-    /// <summary>A canvas that keeps what is drawn on it.</summary>
     public class Canvas : Java.Lang.Object
     {
-        public List<(Path Path, Paint Paint)> Paths { get; } = new List<(Path, Paint)>();
-        public Path Clip { get; private set; }
-
-        public void DrawPath(Path path, Paint paint) => Paths.Add((path, paint));
+        public void DrawPath(Path path, Paint paint)
+        {
+        }
 
         public int Save() => 1;
 
-        public bool ClipPath(Path path)
-        {
-            Clip = path;
-            return true;
-        }
-
-        public void Restore()
-        {
-        }
+        public bool ClipPath(Path path) => true;
     }
 
     public class Bitmap : Java.Lang.Object

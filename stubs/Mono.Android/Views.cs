@@ -17,18 +17,14 @@ namespace Android.Views
 
     public class MotionEvent : Java.Lang.Object
     {
-        public MotionEvent(MotionEventActions action, float x, float rawX)
+        public MotionEvent(MotionEventActions action, float rawX)
         {
             Action = action;
-            X = x;
             RawX = rawX;
         }
 
         public MotionEventActions Action { get; }
         public float RawX { get; }
-        private float X { get; }
-
-        public float GetX() => X;
     }
 
     public class View : Java.Lang.Object
@@ -44,7 +40,6 @@ namespace Android.Views
         public int Left { get; set; }
         public int Right { get; set; } = 600;
         public int Width => Right - Left;
-        public int PaddingRight { get; set; }
         public TextAlignment TextAlignment { get; set; }
 
         protected virtual void OnDraw(Canvas canvas)
@@ -76,9 +71,6 @@ namespace Android.Views
             child?.Draw(canvas);
             return true;
         }
-
-        /// <summary>Draws a child view as the view group does.</summary>
-        public bool DrawChildOn(Canvas canvas, View child) => DrawChild(canvas, child, 0);
     }
 }
 
@@ -158,9 +150,6 @@ namespace Android.Support.V7.Widget
     {
         public AppCompatButton(Context context, Android.Util.IAttributeSet attrs, int defStyleAttr) : base(context)
         {
-            DefStyleAttr = defStyleAttr;
         }
-
-        public int DefStyleAttr { get; }
     }
 }

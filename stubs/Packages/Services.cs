@@ -1,21 +1,14 @@
 // Stand-ins for Microsoft.AppCenter (analytics and crash reports, which need their service) and
 // Yammer.API (the address of Yammer's sign-in page).
 using System;
-using System.Collections.Generic;
 
 namespace Microsoft.AppCenter
 {
     public static class AppCenter
     {
-        /// <summary>The secret and services of the last start; nothing is sent anywhere.</summary>
-        public static string AppSecret { get; private set; }
-
-        public static IList<Type> Services { get; private set; } = new Type[0];
-
+        /// <summary>Nothing is sent anywhere.</summary>
         public static void Start(string appSecret, params Type[] services)
         {
-            AppSecret = appSecret;
-            Services = services;
         }
     }
 }

@@ -64,13 +64,10 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>Links the app opened, oldest first.</summary>
         public static List<Uri> OpenedUris { get; } = new List<Uri>();
 
-        public static bool QuitRequested { get; internal set; }
-
         internal static void Reset()
         {
             Dialogs.Clear();
             OpenedUris.Clear();
-            QuitRequested = false;
             chain = new List<Page>();
             MessagingCenter.Unsubscribe<Page, AlertArguments>(typeof(Platform), Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(typeof(Platform), Page.ActionSheetSignalName);
@@ -332,7 +329,9 @@ namespace Xamarin.Forms.Platform.Android
 
         public void OpenUriAction(Uri uri) => Platform.OpenedUris.Add(uri);
 
-        public void QuitApplication() => Platform.QuitRequested = true;
+        public void QuitApplication()
+        {
+        }
 
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
