@@ -335,8 +335,7 @@ namespace Device
             switch (element)
             {
                 case Button button:
-                    var caption = string.IsNullOrEmpty(button.Text) ? ((Platform.GetRenderer(button) as IVisualElementRenderer)?.NativeView as Android.Widget.TextView)?.Text ?? (button.ImageSource as FileImageSource)?.File : button.Text;
-                    return $"[{caption ?? "button"}]" + (button.IsEnabled ? "" : " (disabled)");
+                    return $"[{Caption(button)}]" + (button.IsEnabled ? "" : " (disabled)");
                 case Entry entry:
                     return $"<{Name(entry, entry.Placeholder)}> = \"{(IsHidden(entry) ? new string('•', entry.Text?.Length ?? 0) : entry.Text)}\""
                            + (EyeOf(entry) != null ? " [eye]" : "") + (entry.IsEnabled ? "" : " (disabled)");
@@ -381,6 +380,10 @@ namespace Device
             probe.SetBinding(Label.TextProperty, picker.ItemDisplayBinding);
             return probe.Text;
         }
+
+        /// <summary>A button's text, else its native view's (a renderer may write it), else its image's file.</summary>
+        private static string Caption(Button button) =>
+            (string.IsNullOrEmpty(button.Text) ? ((Platform.GetRenderer(button) as IVisualElementRenderer)?.NativeView as Android.Widget.TextView)?.Text ?? (button.ImageSource as FileImageSource)?.File : button.Text) ?? "button";
 
         private static string Name(VisualElement element, string fallback) => element.AutomationId ?? fallback;
 
@@ -437,7 +440,7 @@ namespace Device
             string text = null;
             switch (element)
             {
-                case Button button: text = string.IsNullOrEmpty(button.Text) ? (button.ImageSource as FileImageSource)?.File ?? "button" : button.Text; break;
+                case Button button: text = Caption(button); break;
                 case Label label: text = label.FormattedText?.ToString() ?? label.Text; break;
                 case Branding.Controls.ToggleButton toggle: text = toggle.Text; break;
             }

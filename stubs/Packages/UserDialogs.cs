@@ -96,7 +96,12 @@ namespace Acr.UserDialogs
 
         public void ShowSuccess(string message, int timeoutMillis = 2000) => Toast("✓ " + message);
 
-        public void ShowError(string message, int timeoutMillis = 2000) => Toast("✗ " + message);
+        /// <summary>The error toast takes the loading overlay's place.</summary>
+        public void ShowError(string message, int timeoutMillis = 2000)
+        {
+            HideLoading();
+            Toast("✗ " + message);
+        }
 
         public IDisposable Alert(AlertConfig config)
         {

@@ -36,7 +36,7 @@ namespace Tests
             using (var phone = new TestPhone())
             {
                 phone.Phone.Start();
-                Assert.Contains("250\npoints", phone.Run("tap Se connecter", "answer Se connecter", "tap ConnectionView_Facebook_Button"));
+                Assert.Contains("250\npoints", phone.Run("tap Se connecter", "answer Se connecter", "tap Continuer avec Facebook"));
             }
 
             var token = "facebook-token-" + Guid.NewGuid().ToString("N");
@@ -137,12 +137,17 @@ namespace Tests
             using var phone = new TestPhone();
             phone.LogIn(login);
 
-            var screen = phone.Run("tap menu", "tap Mon profil", "type Ville Nantes", "tap E-mail", "tap Valider");
+            Assert.Contains("(on) Messagerie vocale", phone.Run("tap menu", "tap Mon profil"));
+            var screen = phone.Run("type Ville Nantes", "tap E-mail", "tap Messagerie vocale", "tap Valider");
 
             Assert.Contains("(toast: ✓ Modifications enregistrées !)", screen);
             Assert.Equal("Nantes", (await PersonOf(login)).City);
-            Assert.Equal(Media.Email, Assert.Single(await new EndUserCustomerMasterService(Config.CustomerMasterUrl, provider, null).GetOptouts()).Media);
-            Assert.Contains("(toast: ✗ Le champ E-mail est obligatoire", phone.Run("type E-mail", "tap Valider"));
+            var optouts = await new EndUserCustomerMasterService(Config.CustomerMasterUrl, provider, null).GetOptouts();
+            Assert.Equal(new[] { Media.Email, Media.Voicemail }, optouts.Select(o => o.Media).OrderBy(m => m));
+            Assert.Contains("(off) Messagerie vocale", phone.Run("back", "tap menu", "tap Mon profil"));
+            screen = phone.Run("type E-mail", "tap Valider");
+            Assert.Contains("(toast: ✗ Le champ E-mail est obligatoire", screen);
+            Assert.DoesNotContain("(loading", screen);
         }
 
         [Fact]

@@ -19,6 +19,7 @@ namespace Tests
 
             foreach (var shown in new[] { "420\npoints", "Voir ma carte", "Mes bons et offres", "Obtenir ce coupon\n50\nUn café offert", "Pas assez de points\n5000", "Places de cinéma", "Atelier cuisine" })
                 Assert.Contains(shown, screen);
+            Assert.Contains("[Mes bons]", phone.Run("tap menu"));
         }
 
         [Fact]
@@ -47,7 +48,7 @@ namespace Tests
             var screen = phone.Run("tap 50");
 
             Assert.Contains("Bon : Un café offert", screen);
-            Assert.Contains("€ disponibles", screen);
+            Assert.Contains("Vous avez\n50\npoints disponibles", screen);
         }
 
         [Fact]

@@ -40,6 +40,7 @@ namespace Tests
             signUp.AdditionalData["firstName"] = "Léa";
             signUp.AdditionalData["lastName"] = "Roux";
             signUp.AdditionalData["email"] = login;
+            signUp.AdditionalData["mobile"] = "0611223344";
             signUp.AdditionalData["store"] = "PARIS02";
             await new LoyaltyService(Configuration.Instance.LoyaltyUrl, Client(), null).SignUp(signUp);
             return (login, Member(login, "Secret123"));

@@ -64,7 +64,7 @@ namespace Branding.ViewModels
 
         // Bonus programs show vouchers, other unit types show advantages; the flag not chosen is
         // not reset here.
-        if (Branding.App.Instance.PersonManager.LoyaltyProgram.UnitType == Dordatro.Mobile.Loyalty.LoyaltyUnitType.Bonus)
+        if (Branding.App.Instance.PersonManager.LoyaltyProgram.UnitType == Dordatro.Mobile.Loyalty.LoyaltyUnitType.Points)
         {
           this.ShowVouchers = true;
           this.RaisePropertyChanged("ShowVouchers");

@@ -270,7 +270,7 @@ namespace Branding.ViewModels
             IsSMSEnabled = !String.IsNullOrEmpty(person.Mobile);
             IsEmailActive = optouts.FirstOrDefault(o => o.Media == Media.Email && o.MeanOfContact.Equals(person.Email, StringComparison.OrdinalIgnoreCase)) == null;
             IsSMSActive = optouts.FirstOrDefault(o => o.Media == Media.Sms && o.MeanOfContact.Equals(person.Mobile, StringComparison.OrdinalIgnoreCase)) == null;
-            isVocalMessageActive = optouts.FirstOrDefault(o => o.Media == Media.Voicemail && o.MeanOfContact.Equals(person.Mobile, StringComparison.OrdinalIgnoreCase)) == null;
+            IsVocalMessageActive = optouts.FirstOrDefault(o => o.Media == Media.Voicemail && o.MeanOfContact.Equals(person.Mobile, StringComparison.OrdinalIgnoreCase)) == null;
             Version = typeof(MyProfileViewModel).GetTypeInfo().Assembly.GetName().Version.ToString();
             var organization = await App.Instance.SDKCustomerMasterService.GetOrganization();
             GCU = organization.GcuUrl;

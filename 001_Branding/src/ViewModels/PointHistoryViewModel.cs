@@ -107,7 +107,7 @@ namespace Branding.ViewModels
        {
          // Bonus programs show a whole-number point count ("F0", 1234.6 becomes "1235"); any other
          // unit type shows money in the current culture's currency format with two decimals.
-         if (Branding.App.Instance.PersonManager.LoyaltyProgram.UnitType == LoyaltyUnitType.Bonus)
+         if (Branding.App.Instance.PersonManager.LoyaltyProgram.UnitType == LoyaltyUnitType.Points)
          {
            this.CountPoints = person.Loyalty.Points.ToString("F0");
            this.UnitText = AppResources.PointAvailable;

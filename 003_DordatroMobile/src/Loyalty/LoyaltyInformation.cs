@@ -3,8 +3,7 @@ namespace Dordatro.Mobile.Loyalty
     public enum LoyaltyUnitType
     {
         Points,
-        Money,
-        Bonus
+        Money
     }
 
     public enum LoyaltyTransactionType
