@@ -23,9 +23,10 @@ namespace Dordatro.Mobile
 
         /// <summary>
         /// One HttpClient per service instance, and its default headers are changed on every call.
-        /// Concurrent calls on the same instance share that header state.
+        /// Concurrent calls on the same instance share that header state. It unzips the gzip
+        /// bodies that it asks for.
         /// </summary>
-        private readonly HttpClient httpClient = new HttpClient();
+        private readonly HttpClient httpClient = new HttpClient(new HttpClientHandler { AutomaticDecompression = DecompressionMethods.GZip });
         private readonly JsonSerializer _serializer = new JsonSerializer();   
 
         private const string ContentType = "Content-Type";
@@ -193,9 +194,10 @@ namespace Dordatro.Mobile
 
                 string url = PrepareUrl(resource, null);
                 
-                // Added to the shared client's default headers, so this Accept value is added
-                // again on each call and also goes out with every later request of any kind.
-                httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+                // Added once to the shared client's default headers, so this Accept value also goes
+                // out with every later request of any kind.
+                if (!httpClient.DefaultRequestHeaders.Accept.Contains(new MediaTypeWithQualityHeaderValue("application/json")))
+                    httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
                 HttpResponseMessage response = await httpClient.PostAsync(url, new StringContent(jsonContent, Encoding.UTF8, "application/json")).ConfigureAwait(false);
 
@@ -293,9 +295,10 @@ namespace Dordatro.Mobile
                 httpClient.DefaultRequestHeaders.Authorization =
                     new AuthenticationHeaderValue("Bearer", token);
 
-            // DefaultRequestHeaders live on the shared client, so this adds another gzip entry to
-            // Accept-Encoding on every call rather than setting it once.
-            httpClient.DefaultRequestHeaders.AcceptEncoding.Add(new StringWithQualityHeaderValue("gzip"));
+            // DefaultRequestHeaders live on the shared client, so gzip is added to Accept-Encoding
+            // once rather than on every call.
+            if (!httpClient.DefaultRequestHeaders.AcceptEncoding.Contains(new StringWithQualityHeaderValue("gzip")))
+                httpClient.DefaultRequestHeaders.AcceptEncoding.Add(new StringWithQualityHeaderValue("gzip"));
             return httpClient;
         }
 

@@ -109,10 +109,10 @@ namespace Dordatro.Mobile
 
             if (!response.IsSuccessStatusCode)
             {
-                // The error body is read as JSON, so a non-JSON reply or an empty body fails here
-                // or on the next line instead of raising OAuth2AuthenticationException.
+                // The error body is read as JSON, so a non-JSON reply fails here instead of raising
+                // OAuth2AuthenticationException; an empty body raises it without details.
                 var error = JsonConvert.DeserializeObject<OAuthResponse>(resultAsJson);
-                throw new OAuth2AuthenticationException { Error = error.Error, Error_Description = error.ErrorDescription };
+                throw new OAuth2AuthenticationException { Error = error?.Error, Error_Description = error?.ErrorDescription };
             }
 
             var token = JsonConvert.DeserializeObject<OAuthToken>(resultAsJson);
@@ -156,7 +156,7 @@ namespace Dordatro.Mobile
             if (!response.IsSuccessStatusCode)
             {
                 var error = JsonConvert.DeserializeObject<OAuthResponse>(resultAsJson);
-                throw new OAuth2AuthenticationException { Error = error.Error, Error_Description = error.ErrorDescription };
+                throw new OAuth2AuthenticationException { Error = error?.Error, Error_Description = error?.ErrorDescription };
             }
 
             var token = JsonConvert.DeserializeObject<OAuthToken>(resultAsJson);

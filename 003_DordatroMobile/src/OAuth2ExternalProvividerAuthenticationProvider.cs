@@ -63,8 +63,8 @@ namespace Dordatro.Mobile
                     // description reach the caller through the exception.
                     var authError = JsonConvert.DeserializeObject<OAuthResponse>(content);
                     var ex = new OAuth2AuthenticationException();
-                    ex.Error = authError.Error;
-                    ex.Error_Description = authError.ErrorDescription;
+                    ex.Error = authError?.Error;
+                    ex.Error_Description = authError?.ErrorDescription;
                     throw ex;
                 }
                 var body = await response.Content.ReadAsStringAsync().ConfigureAwait(false);

@@ -84,7 +84,7 @@ namespace Dordatro.Mobile
                     // success it is read as a token below.
                     string errorResult = await response.Content.ReadAsStringAsync().ConfigureAwait(continueOnCapturedContext: false);
                     var error = JsonConvert.DeserializeObject<OAuthResponse>(errorResult);
-                    throw new OAuth2AuthenticationException { Error = error.Error, Error_Description = error.ErrorDescription };
+                    throw new OAuth2AuthenticationException { Error = error?.Error, Error_Description = error?.ErrorDescription };
                 }
                 string resultAsJson = await response.Content.ReadAsStringAsync().ConfigureAwait(continueOnCapturedContext: false);
                 var token = JsonConvert.DeserializeObject<OAuthToken>(resultAsJson);

@@ -33,6 +33,30 @@ namespace Tests
         }
 
         [Fact]
+        public async Task Requests_SendTheirHeadersOnceAndEventsDatedTheSameInAnyCulture()
+        {
+            var member = await NewMember();
+            var service = new EndUserCustomerMasterService(Config.CustomerMasterUrl, member, null);
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fi-FI");
+            try
+            {
+                var checkin = DordatroEventFactory.CreateEventFromType(DordatroEventSource.Mobile, DordatroEventTypes.StoreCheckin, Config.Brand, (await service.GetPerson()).Id);
+                Assert.Matches(@"^\d{4}/\d\d/\d\d \d\d:\d\d:\d\d$", checkin.EventDate);
+                await service.SendEvent(checkin);
+                await service.SendEvent(checkin);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+
+            var headers = ((HttpClient)typeof(HttpServiceBase).GetField("httpClient", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(service)).DefaultRequestHeaders;
+            Assert.Equal("application/json", Assert.Single(headers.Accept).MediaType);
+            Assert.Equal("gzip", Assert.Single(headers.AcceptEncoding).Value);
+        }
+
+        [Fact]
         public async Task WrongPassword_FailsAsInvalidGrant()
         {
             var error = await Assert.ThrowsAsync<OAuth2AuthenticationException>(() => ServerFixture.Member(password: "Wrong1234").GetAuthentiticationToken());

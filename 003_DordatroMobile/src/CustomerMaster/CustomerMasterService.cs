@@ -191,9 +191,9 @@ namespace Dordatro.Mobile.CustomerMaster
             }
 
             Stopwatch stopWatch = Stopwatch.StartNew();
-            // The username goes into the path unescaped and the body is an empty JSON object, as
+            // The username goes into the path escaped and the body is an empty JSON object, as
             // the route itself carries the only input.
-            var result = await this.Post<ResetPasswordResult>(string.Format("/login/password/forgot/{0}", username), "{}").ConfigureAwait(false);
+            var result = await this.Post<ResetPasswordResult>(string.Format("/login/password/forgot/{0}", Uri.EscapeDataString(username)), "{}").ConfigureAwait(false);
             stopWatch.Stop();
             await this.performanceCollector.Track("POST", "/login/password/forgot/{username}", stopWatch.Elapsed);
 

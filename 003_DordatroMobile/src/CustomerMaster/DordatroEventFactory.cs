@@ -26,7 +26,7 @@ namespace Dordatro.Mobile.CustomerMaster
                 EventType = eventType.ToString(),
                 EventSource = eventSource.ToString(),
                 Brand = brand,
-                EventDate = DateTime.UtcNow.ToString("yyyy/MM/dd HH:mm:ss"),
+                EventDate = DateTime.UtcNow.ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture),
                 PersonIdentifier = personIdentifier
             };
         }

@@ -73,9 +73,9 @@ namespace Dordatro.Mobile.Receipts
             if(image==null)
                 throw new ArgumentNullException("image");
             var today = DateTime.UtcNow;
-            // "hh" is the 12-hour clock, so 01:05 and 13:05 UTC on the same day both give
-            // receipt_20240101_010500.jpg.
-            var fileName = "receipt_" + today.ToString("yyyyMMdd_hhmmss") + ".jpg";
+            // "HH" is the 24-hour clock, so 01:05 and 13:05 UTC on the same day give
+            // receipt_20240101_010500.jpg and receipt_20240101_130500.jpg.
+            var fileName = "receipt_" + today.ToString("yyyyMMdd_HHmmss") + ".jpg";
             Dictionary<string, string> parameterDictionary = new Dictionary<string, string>();
             // Unlike the GET methods, this upload is not timed or reported to the collector.
             Receipt result = await this.PostFile<Receipt>("/me/receipt", "image", image, fileName, parameterDictionary).ConfigureAwait(false);
