@@ -27,7 +27,8 @@ namespace Branding.Droid
         }
 
         /// <summary>
-        /// Write errors are only logged, so the caller cannot tell whether the picture was saved.
+        /// Write errors are logged and fault the returned task, so the caller knows the picture was
+        /// not saved.
         /// </summary>
         public Task SavePictureInLibrary(string file, byte[] imageData)
         {
@@ -47,6 +48,7 @@ namespace Branding.Droid
             catch (Exception ex)
             {
                 Console.WriteLine(ex.ToString());
+                return Task.FromException(ex);
             }
 
             return Task.CompletedTask;

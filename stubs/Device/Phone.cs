@@ -476,7 +476,7 @@ namespace Device
                 if (field != null && EyeOf(field) != null)
                 {
                     var native = (Android.Widget.EditText)NativeViews.Find(field);
-                    native.DispatchTouchEvent(new Android.Views.MotionEvent(Android.Views.MotionEventActions.Up, native.Right - 1));
+                    native.DispatchTouchEvent(new Android.Views.MotionEvent(Android.Views.MotionEventActions.Up, native.Width - 1));
                     return null;
                 }
             }

@@ -93,7 +93,12 @@ namespace Android.Graphics
         {
         }
 
-        public int Save() => 1;
+        /// <summary>The states saved and not yet restored, the first included.</summary>
+        public int SaveCount { get; private set; } = 1;
+
+        public int Save() => SaveCount++;
+
+        public void RestoreToCount(int saveCount) => SaveCount = saveCount;
 
         public bool ClipPath(Path path) => true;
     }

@@ -10,6 +10,14 @@ namespace Android.Views
 {
     public enum MotionEventActions { Down = 0, Up = 1, Move = 2, Cancel = 3 }
 
+    /// <summary>A context whose theme is the given style.</summary>
+    public class ContextThemeWrapper : Android.Content.Context
+    {
+        public ContextThemeWrapper(Android.Content.Context context, int themeResId)
+        {
+        }
+    }
+
     [Flags]
     public enum GravityFlags { NoGravity = 0, Left = 3, Right = 5, Top = 48, Bottom = 80, CenterVertical = 16, CenterHorizontal = 1, Center = 17 }
 
@@ -17,14 +25,17 @@ namespace Android.Views
 
     public class MotionEvent : Java.Lang.Object
     {
-        public MotionEvent(MotionEventActions action, float rawX)
+        /// <summary>A touch at x pixels from the view's own left edge.</summary>
+        public MotionEvent(MotionEventActions action, float x)
         {
             Action = action;
-            RawX = rawX;
+            this.x = x;
         }
 
+        private readonly float x;
+
         public MotionEventActions Action { get; }
-        public float RawX { get; }
+        public float GetX() => x;
     }
 
     public class View : Java.Lang.Object

@@ -44,9 +44,9 @@ namespace Branding.Droid.Effects
 			if (v is EditText && e.Action == Android.Views.MotionEventActions.Up)
 			{
 				EditText et = ((EditText)v);
-				// The tap counts only when it lands within the end drawable's width from the right
-				// edge; index 2 is the right compound drawable.
-				if (e.RawX >= (et.Right - et.GetCompoundDrawables()[2].Bounds.Width()))
+				// The tap counts only when it lands within the end drawable's width from the field's
+				// own right edge; index 2 is the right compound drawable.
+				if (e.GetX() >= (et.Width - et.GetCompoundDrawables()[2].Bounds.Width()))
 				{
 					// A null transformation means the text is shown, so the tap hides it again and
 					// swaps the icon.

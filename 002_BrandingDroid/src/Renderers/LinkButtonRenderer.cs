@@ -19,7 +19,8 @@ namespace Branding.Droid.Renderers
 
 		protected override AppCompatButton CreateNativeControl()
         {
-            var btn = new AppCompatButton(Context, null, Resource.Style.Widget_AppCompat_Button_Borderless_Colored) ;
+            // A style is applied through a themed context; the third argument takes an attribute.
+            var btn = new AppCompatButton(new ContextThemeWrapper(Context, Resource.Style.Widget_AppCompat_Button_Borderless_Colored), null, 0) ;
             btn.TextAlignment = Android.Views.TextAlignment.Center;
             btn.Gravity = GravityFlags.CenterVertical;
             return btn;

@@ -34,6 +34,7 @@ namespace Branding.Droid.Renderers
 
         protected override bool DrawChild(global::Android.Graphics.Canvas canvas, global::Android.Views.View child, long drawingTime)
         {
+            var saveCount = canvas.SaveCount;
 
             try
             {
@@ -128,7 +129,8 @@ namespace Branding.Droid.Renderers
                 canvas.DrawPath(path, paint);
                 paint.Dispose();
 
-                // Clipping to the path after filling keeps child views inside the rounded shape.
+                // Clipping to the path after filling keeps child views inside the rounded shape,
+                // until the canvas is restored after the child.
                 canvas.Save();
                 canvas.ClipPath(path);
                 path.Dispose();
@@ -138,7 +140,9 @@ namespace Branding.Droid.Renderers
             }
 
             // Any error while drawing the shape is swallowed, and the child is still drawn.
-            return base.DrawChild(canvas, child, drawingTime);
+            var drawn = base.DrawChild(canvas, child, drawingTime);
+            canvas.RestoreToCount(saveCount);
+            return drawn;
         }
     }
 }
