@@ -180,9 +180,17 @@ namespace Branding
                         {
                             // A continuation from ContinueWith without a scheduler runs on the
                             // thread pool by default, so page and dialog changes are sent to the
-                            // main thread.
+                            // main thread. A failed restore, like a refused token, leaves the
+                            // signed-out home view.
                             Device.BeginInvokeOnMainThread(() =>
                             {
+                                if (t.IsFaulted)
+                                {
+                                    AuthenticationProvider = null;
+                                    PersonManager = null;
+                                    UserDialogs.Instance.HideLoading();
+                                    return;
+                                }
                                 SetRootPage(new BrandingPage());
                                 UserDialogs.Instance.HideLoading();
                                 // Once the session is restored, HomeView is shown in place of

@@ -90,6 +90,7 @@ namespace Tests
 
             Assert.Contains("<ConnectionView_Username_Entry> = \"demo@example.com\"\nCet identifiant existe déjà", screen);
             Assert.Contains("[Valider] (disabled)", screen);
+            Assert.DoesNotContain("(loading", screen);
         }
 
         [Fact]
@@ -131,7 +132,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task Profile_SavesFieldsAndOptoutsAndNamesAnEmptyRequiredField()
+        public async Task Profile_SavesFieldsAndOptoutsNamesAnEmptyRequiredFieldAndShowsAFailure()
         {
             var (login, provider) = await ServerFixture.NewMember();
             using var phone = new TestPhone();
@@ -148,6 +149,11 @@ namespace Tests
             screen = phone.Run("type E-mail", "tap Valider");
             Assert.Contains("(toast: ✗ Le champ E-mail est obligatoire", screen);
             Assert.DoesNotContain("(loading", screen);
+
+            phone.Run("back");
+            screen = phone.RunUnreachable("tap menu", "tap Mon profil");
+            Assert.Contains("(toast: ✗ Une erreur est survenue :()", screen);
+            Assert.DoesNotContain("(loading", screen);
         }
 
         [Fact]
@@ -163,7 +169,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task ChangePassword_NeedsAMatchingConfirmationAndTheRightOldPassword()
+        public async Task ChangePassword_NeedsAMatchingConfirmationAndTheRightOldPasswordAndShowsAFailure()
         {
             var (login, _) = await ServerFixture.NewMember();
             using var phone = new TestPhone();
@@ -175,6 +181,11 @@ namespace Tests
 
             Assert.Contains("(toast: ✓ Mot de passe modifié)", phone.Run("type Ancien mot de passe Secret123", "tap Valider"));
             Assert.Equal("Roux", (await PersonOf(login, "Newer1234")).LastName);
+
+            phone.Run("tap Changer de mot de passe", "type Ancien mot de passe Newer1234", "type Nouveau mot de passe Newest1234", "type Confirmez le mot de passe Newest1234");
+            var screen = phone.RunUnreachable("tap Valider");
+            Assert.Contains("(toast: ✗ Une erreur est survenue :()", screen);
+            Assert.DoesNotContain("(loading", screen);
         }
     }
 }

@@ -67,13 +67,18 @@ namespace Tests
         }
 
         [Fact]
-        public void Results_ShowTheEndedSessionsWinnersAndTheMembersWins()
+        public void Results_ShowTheEndedSessionsWinnersAndTheMembersWinsOrAFailure()
         {
             using var phone = new TestPhone();
             phone.LogIn("demo@example.com", "Demo1234");
 
             Assert.Contains("Un panier gourmand | Camille Martin", phone.Run("tap menu", "tap Jeux", "tap Résultats"));
             Assert.Contains("- Un panier gourmand", phone.Run("tap Mes gains"));
+
+            phone.Run("back");
+            var screen = phone.RunUnreachable("tap Résultats");
+            Assert.Contains("(toast: ✗ Une erreur est survenue :()", screen);
+            Assert.DoesNotContain("(loading", screen);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using Dordatro.Mobile;
 using Dordatro.Mobile.Loyalty;
 using Dordatro.Mobile.Receipts;
+using Plugin.Connectivity;
 using Plugin.Media;
 using Xunit;
 
@@ -35,7 +36,10 @@ namespace Tests
             ((DeviceMedia)CrossMedia.Current).CancelNext = true;
             Assert.Contains("tabs: [En cours]*", phone.Run("tap Nouveaux tickets", "answer Choisir une photo"));
 
-            var screen = phone.Run("tap Nouveaux tickets", "answer Choisir une photo", "tap Utiliser cette image");
+            ((DeviceConnectivity)CrossConnectivity.Current).IsConnected = false;
+            Assert.Contains("[Utiliser cette image]\n", phone.Run("tap Nouveaux tickets", "answer Choisir une photo", "tap Utiliser cette image"));
+            ((DeviceConnectivity)CrossConnectivity.Current).IsConnected = true;
+            var screen = phone.Run("tap Utiliser cette image");
             Assert.Contains("[alert] Ticket envoyé !", screen);
             Assert.Contains("- Inconnu | Scanné le", phone.Run("answer Terminer", "tap menu", "tap Mes tickets"));
             Assert.Equal(ReceiptStatus.ToBeValidated, Assert.Single(await new EndUserReceiptsService(Config.ReceiptsUrl, provider, null).GetAllReceipts()).Status);
@@ -58,6 +62,34 @@ namespace Tests
             Assert.Contains("(picture)", phone.Run("tap En cours", "tap Inconnu"));
 
             Assert.DoesNotContain("[J'ai compris !]", phone.Run("back", "back", "tap menu", "tap Mes tickets"));
+            phone.Run("back");
+            screen = phone.RunUnreachable("tap menu", "tap Mes tickets");
+            Assert.Contains("(toast: ✗ Une erreur est survenue :()", screen);
+            Assert.DoesNotContain("(loading", screen);
+        }
+
+        [Fact]
+        public void FollowReceipts_AReceiptsDateAndTotalReadTheSameOnAnEnglishPhoneOutsideUtc()
+        {
+            var locale = Java.Util.Locale.Default;
+            Java.Util.Locale.Default = new Java.Util.Locale("en_US");
+            Environment.SetEnvironmentVariable("TZ", "Europe/Paris");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                using var phone = new TestPhone();
+                phone.LogIn("demo@example.com", "Demo1234");
+
+                var screen = phone.Run("tap menu", "tap Mes tickets", "tap J'ai compris !", "tap Validés");
+
+                Assert.Matches("Magasin Lyon \\| Ticket du 12/5/2026 12:00\\WAM \\| 42\\.5 €", screen);
+            }
+            finally
+            {
+                Java.Util.Locale.Default = locale;
+                Environment.SetEnvironmentVariable("TZ", null);
+                TimeZoneInfo.ClearCachedData();
+            }
         }
 
         [Fact]
@@ -75,7 +107,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task Checkin_IsRecordedAndConfirmed()
+        public async Task Checkin_IsRecordedAndConfirmedAndAFailureIsShown()
         {
             var (login, provider) = await ServerFixture.NewMember();
             using var phone = new TestPhone();
@@ -84,6 +116,9 @@ namespace Tests
             Assert.Contains("[alert] Checkin !: Votre checkin a bien été enregistré !", phone.Run("tap menu", "tap Check-in", "tap button"));
 
             Assert.Contains("Événement : StoreCheckin", await Transactions(provider));
+            phone.Run("answer ok", "back");
+            Assert.Contains("(toast: ✗ Une erreur est survenue :()", phone.RunUnreachable("tap menu", "tap Check-in", "tap button"));
+            Assert.Empty(phone.Phone.Crashes);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using Dordatro.Mobile;
 using Dordatro.Mobile.CustomerMaster;
 using Dordatro.Mobile.Loyalty;
+using Plugin.Connectivity;
 using Xunit;
 
 namespace Tests
@@ -38,7 +39,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task History_ListsTheServersTransactionsWithTheBalancesUnit()
+        public async Task History_ListsTheServersTransactionsWithTheBalancesUnitAndOpensOffline()
         {
             var (login, provider) = await ServerFixture.NewMember();
             await new EndUserLoyaltyService(Config.LoyaltyUrl, provider, null).CreateVoucher("offer-coffee");
@@ -49,6 +50,13 @@ namespace Tests
 
             Assert.Contains("Bon : Un café offert", screen);
             Assert.Contains("Vous avez\n50\npoints disponibles", screen);
+
+            phone.Run("back");
+            ((DeviceConnectivity)CrossConnectivity.Current).IsConnected = false;
+            screen = phone.Run("tap 50");
+            Assert.Contains("Vous avez", screen);
+            Assert.DoesNotContain("(loading", screen);
+            Assert.Empty(phone.Phone.Crashes);
         }
 
         [Fact]
@@ -92,7 +100,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task CreateVoucher_SpendsThePointsOnceConfirmedAndNeedsEnough()
+        public async Task CreateVoucher_SpendsThePointsOnceConfirmedNeedsEnoughAndShowsAFailure()
         {
             var (login, provider) = await ServerFixture.NewMember();
             using var phone = new TestPhone();
@@ -110,6 +118,11 @@ namespace Tests
             var voucher = Assert.Single(await new EndUserLoyaltyService(Config.LoyaltyUrl, provider, null).GetAvailableVouchers());
             Assert.Equal(VoucherStatus.Available, voucher.Status);
             Assert.Contains("Un café offert\nUn café offert", phone.Run("screen"));
+
+            phone.Run("tap Tout voir", "tap Débloquer de nouveaux bons");
+            screen = phone.RunUnreachable("tap Un café offert", "tap Créer mon bon", "answer Créer mon coupon");
+            Assert.Contains("(toast: ✗ Une erreur est survenue :()", screen);
+            Assert.DoesNotContain("(loading", screen);
         }
 
         [Fact]

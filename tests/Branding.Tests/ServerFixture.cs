@@ -80,6 +80,20 @@ namespace Tests
             return screen;
         }
 
+        /// <summary>Runs the commands while the back end is out of reach, as on a network failure.</summary>
+        public string RunUnreachable(params string[] commands)
+        {
+            Configuration.Instance.UseServer("http://localhost:1");
+            try
+            {
+                return Run(commands);
+            }
+            finally
+            {
+                ServerFixture.EnsureStarted();
+            }
+        }
+
         public string LogIn(string login, string password = "Secret123")
         {
             Phone.Start();

@@ -93,7 +93,9 @@ namespace Branding.Controls
                 return;
             }
 
-            // Re-runs against the current ItemsSource; a null source or template adds nothing.
+            // Re-runs against the current ItemsSource, in place of the old template's children; a
+            // null source or template adds nothing.
+            presenter.Children.Clear();
             UpdateView(presenter, presenter.ItemsSource);
         }
 

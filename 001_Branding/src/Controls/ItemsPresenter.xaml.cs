@@ -1,6 +1,7 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Collections;
+using System.Linq;
 using System.ComponentModel;
 using System.Windows.Input;
 
@@ -39,7 +40,9 @@ namespace Branding.Controls
 
             Orientation = ScrollOrientation.Horizontal;
 
-            appWidth = Xamarin.Forms.Application.Current.MainPage.Width;
+            // A page not laid out yet (or none) has no width: the last known one stays.
+            if (Xamarin.Forms.Application.Current.MainPage?.Width > 0)
+                appWidth = Xamarin.Forms.Application.Current.MainPage.Width;
             itemRatio = 1.5;
         }
 
@@ -76,6 +79,11 @@ namespace Branding.Controls
 
             IEnumerable newValueAsEnumerable = newValue as IEnumerable;
 
+            // The old items stop rebuilding this strip.
+            if (oldValue is IEnumerable oldItems)
+                foreach (var item in oldItems.OfType<INotifyPropertyChanged>())
+                    item.PropertyChanged -= thisItemsView.OnItemPropertyChanged;
+
             // Cleared before the null check so that setting ItemsSource to null empties the strip.
             thisItemsView.stackLayout.Children.Clear();
 
@@ -103,8 +111,9 @@ namespace Branding.Controls
             if (thisItemsView == null)
                 return;
 
-            // A zero or negative count leaves the previous item size in place but still rebuilds.
-            if (thisItemsView.ItemsShowing > 0)
+            // A zero or negative count, or no known page width, leaves the previous item size in
+            // place but still rebuilds.
+            if (thisItemsView.ItemsShowing > 0 && appWidth > 0)
             {
                 // Divides the width left after both paddings and the gaps between visible items.
                 // With appWidth 360, padding 20+20, spacing 10 and 3 showing: (360 - (40 + 20)) /
@@ -121,7 +130,7 @@ namespace Branding.Controls
 
         private static void UpdateView(ItemsPresenter presenter, IEnumerable items)
         {
-            if (presenter == null || items == null)
+            if (presenter == null || items == null || presenter.ItemTemplate == null)
                 return;
 
             DataTemplateSelector templateSelector = presenter.ItemTemplate as DataTemplateSelector;
@@ -160,9 +169,10 @@ namespace Branding.Controls
 
                     presenter.stackLayout.Children.Add(itemView);
 
-                    // Track the item's change of property to be able to update the view
+                    // Track the item's change of property to be able to update the view, once per item
                     if (item is INotifyPropertyChanged)
                     {
+                        ((INotifyPropertyChanged)item).PropertyChanged -= presenter.OnItemPropertyChanged;
                         ((INotifyPropertyChanged)item).PropertyChanged += presenter.OnItemPropertyChanged;
                     }
                 }

@@ -61,12 +61,14 @@ namespace Branding.ViewModels
             }
             catch (VeldetixAPIErrorException exception)
             {                
-                // Only API errors are caught here; any other exception escapes this async void
-                // method and the loading dialog is never hidden.
                 UserDialogs.Instance.ShowError(exception.APIError?.Message, 2000);
             }
+            catch (Exception)
+            {
+                UserDialogs.Instance.ShowError("Une erreur est survenue :(", 2000);
+            }
 
-            // Runs after both success and a caught API error, closing the loading dialog opened
+            // Runs after both success and a caught error, closing the loading dialog opened
             // above.
             UserDialogs.Instance.HideLoading();
         }

@@ -36,13 +36,21 @@ namespace Branding.ViewModels
         private async void Checkin()
         {
 			var person = App.Instance.PersonManager.Person;
-			await customerMasterService.SendEvent(
-				DordatroEventFactory.CreateEventFromType(
-					DordatroEventSource.Branding,
-					DordatroEventTypes.StoreCheckin,
-					Configuration.Instance.Brand,
-					person.Id)
-				).ConfigureAwait(false);
+			try
+			{
+				await customerMasterService.SendEvent(
+					DordatroEventFactory.CreateEventFromType(
+						DordatroEventSource.Branding,
+						DordatroEventTypes.StoreCheckin,
+						Configuration.Instance.Brand,
+						person.Id)
+					).ConfigureAwait(false);
+			}
+			catch (Exception)
+			{
+				UserDialogs.Instance.ShowError("Une erreur est survenue :(", 2000);
+				return;
+			}
 			// ConfigureAwait(false) above lets the rest run off the UI thread, so the alert must
 			// be marshalled back to the main thread.
 			Device.BeginInvokeOnMainThread(async () => {

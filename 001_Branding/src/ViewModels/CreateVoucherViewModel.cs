@@ -104,11 +104,20 @@ namespace Branding.ViewModels
                     {
                         UserDialogs.Instance.ShowLoading("Création de votre coupon");
 
-                        // An exception from either call leaves the loading dialog shown and the
-                        // page open.
-                        await _endUserLoyaltyService.CreateVoucher(Offer.Id);
-                        // Reloads the person so the point balance reflects the points just spent.
-                        await App.Instance.PersonManager.RefreshPerson();
+                        // An exception from either call hides the loading dialog, shows the error
+                        // and leaves the page open.
+                        try
+                        {
+                            await _endUserLoyaltyService.CreateVoucher(Offer.Id);
+                            // Reloads the person so the point balance reflects the points just spent.
+                            await App.Instance.PersonManager.RefreshPerson();
+                        }
+                        catch (Exception)
+                        {
+                            UserDialogs.Instance.HideLoading();
+                            UserDialogs.Instance.ShowError("Une erreur est survenue :(", 2000);
+                            return;
+                        }
 
                         UserDialogs.Instance.HideLoading();
                         UserDialogs.Instance.ShowSuccess("Votre coupon est maintenant disponible !", 2000);

@@ -376,11 +376,8 @@ namespace Branding.ViewModels
                 RaisePropertyChanged("Vouchers");
 
                 //Only show the voucher section if there are some vouchers / offers
-                if (Vouchers.Count() == 0 && App.Instance.PersonManager.LoyaltyProgram.UnitType == LoyaltyUnitType.Money)
-                {
-                    DisplayVouchers = false;
-                    RaisePropertyChanged("DisplayVouchers");
-                }
+                DisplayVouchers = !(Vouchers.Count() == 0 && App.Instance.PersonManager.LoyaltyProgram.UnitType == LoyaltyUnitType.Money);
+                RaisePropertyChanged("DisplayVouchers");
 
                 //Get all the games
                 var gameViewModel = new GameListViewModel();

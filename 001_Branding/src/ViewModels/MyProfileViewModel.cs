@@ -238,42 +238,51 @@ namespace Branding.ViewModels
         public async Task OnLoad()
         {
             UserDialogs.Instance.ShowLoading(AppResources.Loading);
-            // Users signed in through an external provider have no local password, so the
-            // change-password entry is hidden for them.
-            ShowPasswordChange = !App.Instance.PersonManager.IsLoggedWithExternalProvider;
-            if (SignUpManager.Instance.SignUpFields == null || SignUpManager.Instance.SignUpFields.Count() == 0)
-                SignUpManager.Instance.SignUpFields = await App.Instance.SDKCustomerMasterService.GetsSignUpFields();
-            if (SignUpManager.Instance.SignUpFields != null)
+            try
             {
-                // Civilities stays null when no sign-up field is named "civility"
-                // (case-insensitive); the list comes from that field's Values.
-                this.Civilities = SignUpManager.Instance.SignUpFields.Where(f => "civility".Equals(f.Field, StringComparison.OrdinalIgnoreCase)).FirstOrDefault()?.Values;
-                this.RaisePropertyChanged(nameof(Civilities));
+                // Users signed in through an external provider have no local password, so the
+                // change-password entry is hidden for them.
+                ShowPasswordChange = !App.Instance.PersonManager.IsLoggedWithExternalProvider;
+                if (SignUpManager.Instance.SignUpFields == null || SignUpManager.Instance.SignUpFields.Count() == 0)
+                    SignUpManager.Instance.SignUpFields = await App.Instance.SDKCustomerMasterService.GetsSignUpFields();
+                if (SignUpManager.Instance.SignUpFields != null)
+                {
+                    // Civilities stays null when no sign-up field is named "civility"
+                    // (case-insensitive); the list comes from that field's Values.
+                    this.Civilities = SignUpManager.Instance.SignUpFields.Where(f => "civility".Equals(f.Field, StringComparison.OrdinalIgnoreCase)).FirstOrDefault()?.Values;
+                    this.RaisePropertyChanged(nameof(Civilities));
+                }
+                customerMasterService = new EndUserCustomerMasterService(Configuration.Instance.CustomerMasterUrl, App.Instance.AuthenticationProvider, App.Instance.PerformanceCollector);
+                Person = await customerMasterService.GetPerson();
+                optouts = await customerMasterService.GetOptouts();
+                MySponsorCode = Person.Loyalty?.MySponsorCode;
+                if (Person.Loyalty != null && Person.Loyalty.Sponsor != null)
+                {
+                    Sponsor = $"{Person.Loyalty.Sponsor.FirstName} {Person.Loyalty.Sponsor.LastName}";
+                }
+                PhysicalCardNumber = Person.Loyalty?.PhysicalCardNumber;
+                // The card number can be typed in only while none is on file and the
+                // "allowPhysicalCard" feature is allowed. Once a number exists, the field stays
+                // read-only.
+                PhysicalCardNumberIsEnabled = String.IsNullOrEmpty(PhysicalCardNumber) && App.Instance.CheckIfFeatureIsAllowed("allowPhysicalCard");
+                // A channel can be toggled only when its contact value exists. SMS and voice messages
+                // both depend on the mobile number.
+                IsEmailEnabled = !String.IsNullOrEmpty(Person.Email);
+                IsVocalMessageEnabled = !String.IsNullOrEmpty(person.Mobile);
+                IsSMSEnabled = !String.IsNullOrEmpty(person.Mobile);
+                IsEmailActive = optouts.FirstOrDefault(o => o.Media == Media.Email && o.MeanOfContact.Equals(person.Email, StringComparison.OrdinalIgnoreCase)) == null;
+                IsSMSActive = optouts.FirstOrDefault(o => o.Media == Media.Sms && o.MeanOfContact.Equals(person.Mobile, StringComparison.OrdinalIgnoreCase)) == null;
+                IsVocalMessageActive = optouts.FirstOrDefault(o => o.Media == Media.Voicemail && o.MeanOfContact.Equals(person.Mobile, StringComparison.OrdinalIgnoreCase)) == null;
+                Version = typeof(MyProfileViewModel).GetTypeInfo().Assembly.GetName().Version.ToString();
+                var organization = await App.Instance.SDKCustomerMasterService.GetOrganization();
+                GCU = organization.GcuUrl;
             }
-            customerMasterService = new EndUserCustomerMasterService(Configuration.Instance.CustomerMasterUrl, App.Instance.AuthenticationProvider, App.Instance.PerformanceCollector);
-            Person = await customerMasterService.GetPerson();
-            optouts = await customerMasterService.GetOptouts();
-            MySponsorCode = Person.Loyalty.MySponsorCode;
-            if (Person.Loyalty != null && Person.Loyalty.Sponsor != null)
+            catch (Exception)
             {
-                Sponsor = $"{Person.Loyalty.Sponsor.FirstName} {Person.Loyalty.Sponsor.LastName}";
+                UserDialogs.Instance.HideLoading();
+                UserDialogs.Instance.ShowError("Une erreur est survenue :(", 2000);
+                return;
             }
-            PhysicalCardNumber = Person.Loyalty.PhysicalCardNumber;
-            // The card number can be typed in only while none is on file and the
-            // "allowPhysicalCard" feature is allowed. Once a number exists, the field stays
-            // read-only.
-            PhysicalCardNumberIsEnabled = String.IsNullOrEmpty(PhysicalCardNumber) && App.Instance.CheckIfFeatureIsAllowed("allowPhysicalCard");
-            // A channel can be toggled only when its contact value exists. SMS and voice messages
-            // both depend on the mobile number.
-            IsEmailEnabled = !String.IsNullOrEmpty(Person.Email);
-            IsVocalMessageEnabled = !String.IsNullOrEmpty(person.Mobile);
-            IsSMSEnabled = !String.IsNullOrEmpty(person.Mobile);
-            IsEmailActive = optouts.FirstOrDefault(o => o.Media == Media.Email && o.MeanOfContact.Equals(person.Email, StringComparison.OrdinalIgnoreCase)) == null;
-            IsSMSActive = optouts.FirstOrDefault(o => o.Media == Media.Sms && o.MeanOfContact.Equals(person.Mobile, StringComparison.OrdinalIgnoreCase)) == null;
-            IsVocalMessageActive = optouts.FirstOrDefault(o => o.Media == Media.Voicemail && o.MeanOfContact.Equals(person.Mobile, StringComparison.OrdinalIgnoreCase)) == null;
-            Version = typeof(MyProfileViewModel).GetTypeInfo().Assembly.GetName().Version.ToString();
-            var organization = await App.Instance.SDKCustomerMasterService.GetOrganization();
-            GCU = organization.GcuUrl;
             UserDialogs.Instance.HideLoading();
         }
 
@@ -295,21 +304,30 @@ namespace Branding.ViewModels
             UserDialogs.Instance.ShowLoading(AppResources.Saving);
             if  (ValidateInputs())
             {
-                var endUserLoyaltyService = new Dordatro.Mobile.Loyalty.EndUserLoyaltyService(Configuration.Instance.LoyaltyUrl, App.Instance.AuthenticationProvider, App.Instance.PerformanceCollector);
-                // These recompute, against the current Email and Mobile, whether each channel was
-                // accepted before. UpdateOptout compares that with the toggles to decide whether
-                // anything changes.
-                var isEmailOptoutInexisting = optouts.FirstOrDefault(o => o.Media == Media.Email && o.MeanOfContact.Equals(person.Email, StringComparison.OrdinalIgnoreCase)) == null;
-                var isMobileOptoutInexisting = optouts.FirstOrDefault(o => o.Media == Media.Sms && o.MeanOfContact.Equals(person.Mobile, StringComparison.OrdinalIgnoreCase)) == null;
-                var isVocalMessageOptoutInexisting = optouts.FirstOrDefault(o => o.Media == Media.Voicemail && o.MeanOfContact.Equals(person.Mobile, StringComparison.OrdinalIgnoreCase)) == null;
-                await UpdateOptout(isEmailActive, isEmailOptoutInexisting, Media.Email);
-                await UpdateOptout(isSMSActive, isMobileOptoutInexisting, Media.Sms);
-                await UpdateOptout(isVocalMessageActive, isVocalMessageOptoutInexisting, Media.Voicemail);
-                // Each entry is null or empty on success, and only non-empty entries make the save
-                // report an error. The joined message lists all entries, one per line.
                 var errors = new List<string>();
-                errors.Add(await SetPhysicalCardNumber(endUserLoyaltyService));
-                await customerMasterService.UpdatePerson(Dordatro.Mobile.CustomerMaster.DordatroEventSource.User, Configuration.Instance.Brand, Person);
+                try
+                {
+                    var endUserLoyaltyService = new Dordatro.Mobile.Loyalty.EndUserLoyaltyService(Configuration.Instance.LoyaltyUrl, App.Instance.AuthenticationProvider, App.Instance.PerformanceCollector);
+                    // These recompute, against the current Email and Mobile, whether each channel was
+                    // accepted before. UpdateOptout compares that with the toggles to decide whether
+                    // anything changes.
+                    var isEmailOptoutInexisting = optouts.FirstOrDefault(o => o.Media == Media.Email && o.MeanOfContact.Equals(person.Email, StringComparison.OrdinalIgnoreCase)) == null;
+                    var isMobileOptoutInexisting = optouts.FirstOrDefault(o => o.Media == Media.Sms && o.MeanOfContact.Equals(person.Mobile, StringComparison.OrdinalIgnoreCase)) == null;
+                    var isVocalMessageOptoutInexisting = optouts.FirstOrDefault(o => o.Media == Media.Voicemail && o.MeanOfContact.Equals(person.Mobile, StringComparison.OrdinalIgnoreCase)) == null;
+                    await UpdateOptout(isEmailActive, isEmailOptoutInexisting, Media.Email);
+                    await UpdateOptout(isSMSActive, isMobileOptoutInexisting, Media.Sms);
+                    await UpdateOptout(isVocalMessageActive, isVocalMessageOptoutInexisting, Media.Voicemail);
+                    // Each entry is null or empty on success, and only non-empty entries make the save
+                    // report an error. The joined message lists all entries, one per line.
+                    errors.Add(await SetPhysicalCardNumber(endUserLoyaltyService));
+                    await customerMasterService.UpdatePerson(Dordatro.Mobile.CustomerMaster.DordatroEventSource.User, Configuration.Instance.Brand, Person);
+                }
+                catch (Exception)
+                {
+                    UserDialogs.Instance.HideLoading();
+                    UserDialogs.Instance.ShowError("Une erreur est survenue :(", 2000);
+                    return;
+                }
                 UserDialogs.Instance.HideLoading();
                 if (errors.Any(s => !String.IsNullOrEmpty(s))) {
                     UserDialogs.Instance.ShowError(string.Join(Environment.NewLine, errors), 2000);
@@ -331,7 +349,7 @@ namespace Branding.ViewModels
             bool valid = true;
             string errorMessage = null;
             var personProperties = typeof(Person).GetTypeInfo().DeclaredProperties;
-            foreach (var signUpField in SignUpManager.Instance.SignUpFields)
+            foreach (var signUpField in SignUpManager.Instance.SignUpFields ?? Enumerable.Empty<SignUpField>())
             {
                var property = personProperties.FirstOrDefault(p => p.Name.Equals(signUpField.Field, StringComparison.OrdinalIgnoreCase));
                if (property != null)
@@ -353,6 +371,7 @@ namespace Branding.ViewModels
             }
             if (!valid)
             {
+                UserDialogs.Instance.HideLoading();
                 UserDialogs.Instance.ShowError(errorMessage, 2000);
             }
             return valid;

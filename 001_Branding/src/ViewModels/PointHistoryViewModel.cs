@@ -124,18 +124,21 @@ namespace Branding.ViewModels
        }
 
       // The list is cleared and refilled on every refresh, so entries are never merged or
-      // duplicated across refreshes.
-      this.Transactions.Clear();
-      foreach (Dordatro.Mobile.Loyalty.Transaction transaction in transactions)
+      // duplicated across refreshes. Offline no list came back, and the previous one stays.
+      if (transactions != null)
       {
-        this.Transactions.Add(new Models.TransactionWrapper()
-       {
-          Count = transaction.Count,
-          Date = transaction.Date.ToLocalTime(),
-          Label = transaction.Label,
-          TransactionType = transaction.TransactionType,
-          Legend = transaction.TransactionType == LoyaltyTransactionType.Free ? Resources.AppResources.Free : transaction.Count.ToString(),
-        });
+        this.Transactions.Clear();
+        foreach (Dordatro.Mobile.Loyalty.Transaction transaction in transactions)
+        {
+          this.Transactions.Add(new Models.TransactionWrapper()
+         {
+            Count = transaction.Count,
+            Date = transaction.Date.ToLocalTime(),
+            Label = transaction.Label,
+            TransactionType = transaction.TransactionType,
+            Legend = transaction.TransactionType == LoyaltyTransactionType.Free ? Resources.AppResources.Free : transaction.Count.ToString(),
+          });
+        }
       }
 
 

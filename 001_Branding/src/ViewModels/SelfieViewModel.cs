@@ -52,8 +52,7 @@ namespace Branding.ViewModels
 
 		async void TakeSelfie()
 		{
-			// Set before anything awaits; each path below must clear it, and the catch blocks do
-			// not.
+			// Set before anything awaits; each path below must clear it, the catch blocks too.
 			IsPostingSelfie = true;
 
 			var configurationReader = DependencyService.Get<IConfigurationReader>();
@@ -108,10 +107,12 @@ namespace Branding.ViewModels
 			}
 			catch (TaskCanceledException exception)
 			{
+				IsPostingSelfie = false;
 			}
 			catch (Exception exception)
 			{
-				;
+				IsPostingSelfie = false;
+				UserDialogs.Instance.ShowError("Une erreur est survenue lors du partage de votre selfie", 2000);
 			}
 		}
 
@@ -127,7 +128,7 @@ namespace Branding.ViewModels
 					"Dites quelque chose à propos de votre selfie !",
 					"Selfie", "Partager", "Annuler");
 
-			// A cancelled prompt returns without clearing IsPostingSelfie.
+			// A cancelled prompt clears IsPostingSelfie with nothing to post.
 			if (result.Ok)
 			{
 				string message = result.Value;
@@ -137,14 +138,16 @@ namespace Branding.ViewModels
 					OAuthClientInfo oauthClientInfo =
 						new OAuthClientInfo(clientId, new Uri(redirectURI));
 
-					// A handler is added on every call and never removed, so repeated shares fire
-					// earlier handlers too.
-					WebView.Navigating += async (sender, e) =>
+					// The handler removes itself once it has posted, so a later share does not
+					// fire it again.
+					EventHandler<WebNavigatingEventArgs> onNavigating = null;
+					onNavigating = async (sender, e) =>
 					{
 						// Reaching the redirect URI ends the OAuth flow; the token is read from
 						// the URL fragment.
 						if (e.Url.StartsWith(redirectURI, StringComparison.OrdinalIgnoreCase))
 						{
+							WebView.Navigating -= onNavigating;
 							var accessToken =
 								new Uri(e.Url)
 									.Fragment.Split('=')[1];
@@ -159,6 +162,7 @@ namespace Branding.ViewModels
 							UserDialogs.Instance.ShowSuccess("Votre selfie a été partagé !", 2000);
 						}
 					};
+					WebView.Navigating += onNavigating;
 
 					WebView.Source =
 						new UrlWebViewSource
@@ -172,6 +176,10 @@ namespace Branding.ViewModels
 				{
 					IsPostingSelfie = false;
 				}
+			}
+			else
+			{
+				IsPostingSelfie = false;
 			}
 		}
 
@@ -191,7 +199,7 @@ namespace Branding.ViewModels
 
 						IsPostingSelfie = false;
 						UserDialogs.Instance.ShowSuccess("Votre selfie a été partagé !", 2000);
-					}, () => { }, () =>
+					}, () => { IsPostingSelfie = false; }, () =>
 					{
 						IsPostingSelfie = false;
 						UserDialogs.Instance.ShowError(

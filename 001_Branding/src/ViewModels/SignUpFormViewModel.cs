@@ -300,7 +300,7 @@ namespace Branding.ViewModels
 
                 provider = null;
             }
-            catch (VeldetixAPIErrorException exception)
+            catch (VeldetixAPIErrorException exception) when (exception.APIError?.Messages != null)
             {
                 // Each server field error goes to the matching form field's validator. Errors
                 // about ExternalId login or password, or about any unknown field, trigger going
@@ -317,8 +317,11 @@ namespace Branding.ViewModels
                             if (field != null)
                             {
                                 // Validator is null for optional fields without a validator, so an
-                                // error on such a field throws here.
-                                field.Validator.ErrorMessage = GetLocalizedLabel(error.Message);
+                                // error on such a field is shown on its own.
+                                if (field.Validator != null)
+                                    field.Validator.ErrorMessage = GetLocalizedLabel(error.Message);
+                                else
+                                    UserDialogs.Instance.ShowError(GetLocalizedLabel(error.Message), 2000);
                             }
                             else
                             {
@@ -345,15 +348,16 @@ namespace Branding.ViewModels
             }
             catch (Exception)
             {
+                // Any other failure, an API error without field messages included, ends here.
                 // The alert strings are literal and not localized through AppResources.
                 Device.BeginInvokeOnMainThread(async () => {
                     await App.Instance.MainPage.DisplayAlert("Erreur lors de l'inscription", "Erreur de l'authentification", "Fermer");
                 });
             }
 
-            // The loading dialog is hidden only on success; the error paths leave it to other
-            // code.
+            // Hidden again here for the error paths.
             IsLoading = false;
+            UserDialogs.Instance.HideLoading();
         }
 
         private View CreateEntry(SignUpFieldValue signUpFieldValue)
@@ -472,9 +476,9 @@ namespace Branding.ViewModels
             picker.SetBinding(Picker.SelectedItemProperty, "Value", BindingMode.TwoWay);
             if (signUpFieldValue.Required)
             {
-                // Unlike the other validators, IsValidChanged is not subscribed, so picking a
-                // store does not by itself refresh CanSignUp.
+                // Like the other validators, IsValidChanged refreshes CanSignUp.
                 var behavior = new SelectedItemValidator();
+                behavior.IsValidChanged += OnValidatorIsValidChanged;
                 picker.Behaviors.Add(behavior);
                 signUpFieldValue.Validator = behavior;
             }

@@ -123,9 +123,11 @@ namespace Branding.ViewModels
 
                 // The continuation may run off the UI thread, so the root page change and
                 // navigation are marshalled to the main thread.
+                // A faulted OnUserConnecting is thrown on to the catch below instead of going home.
                 await App.Instance.OnUserConnecting(provider, true).ContinueWith((t) =>
                 {
                     Acr.UserDialogs.UserDialogs.Instance.HideLoading();
+                    t.GetAwaiter().GetResult();
 
                     Device.BeginInvokeOnMainThread(() =>
                     {
@@ -140,12 +142,24 @@ namespace Branding.ViewModels
                 // is reported as a failed login.
                 if ("invalid_grant".Equals(ox.Error, StringComparison.CurrentCultureIgnoreCase))
                 {
-                    var signupFields = await App.Instance.SDKCustomerMasterService.GetsSignUpFields();
+                    try
+                    {
+                        var signupFields = await App.Instance.SDKCustomerMasterService.GetsSignUpFields();
 
-                    SignUpManager.Instance.SignUpFields = signupFields;
+                        SignUpManager.Instance.SignUpFields = signupFields;
 
-                    var stores = await App.Instance.SDKCustomerMasterService.GetStores();
-                    SignUpManager.Instance.Stores = stores;
+                        var stores = await App.Instance.SDKCustomerMasterService.GetStores();
+                        SignUpManager.Instance.Stores = stores;
+                    }
+                    catch (Exception)
+                    {
+                        Acr.UserDialogs.UserDialogs.Instance.HideLoading();
+                        Device.BeginInvokeOnMainThread(async () =>
+                        {
+                            await App.Instance.MainPage.DisplayAlert("Echec de l'authentification", "Erreur de l'authentification", "Fermer");
+                        });
+                        return;
+                    }
 
                     // Runs after the fields and stores are stored and before the form is pushed,
                     // so the form finds SignUpInformation, SignUpFields and Stores all set.

@@ -1,4 +1,5 @@
 using System;
+using Acr.UserDialogs;
 
 using Xamarin.Forms;
 using GalaSoft.MvvmLight.Command;
@@ -164,23 +165,31 @@ namespace Branding.ViewModels
 				Login = signUpInformation.ExternalId.Login;
 
 				// Each list is fetched only when absent or empty, so coming back to this view
-				// reuses what was loaded; the order of the three calls does not matter.
-				if(SignUpManager.Instance.SignUpFields == null || SignUpManager.Instance.SignUpFields.Count() == 0)
+				// reuses what was loaded; the order of the three calls does not matter. A failed
+				// call is shown, and the form can still go on.
+				try
 				{
-					IEnumerable<SignUpField> signUpFields = await App.Instance.SDKCustomerMasterService.GetsSignUpFields();
-					SignUpManager.Instance.SignUpFields = signUpFields;
-				}
+					if(SignUpManager.Instance.SignUpFields == null || SignUpManager.Instance.SignUpFields.Count() == 0)
+					{
+						IEnumerable<SignUpField> signUpFields = await App.Instance.SDKCustomerMasterService.GetsSignUpFields();
+						SignUpManager.Instance.SignUpFields = signUpFields;
+					}
 
-				if(SignUpManager.Instance.Organization == null)
-				{
-					Organization organization = await App.Instance.SDKCustomerMasterService.GetOrganization();
-					SignUpManager.Instance.Organization = organization;
+					if(SignUpManager.Instance.Organization == null)
+					{
+						Organization organization = await App.Instance.SDKCustomerMasterService.GetOrganization();
+						SignUpManager.Instance.Organization = organization;
+					}
+
+					if (SignUpManager.Instance.Stores == null || SignUpManager.Instance.Stores.Count() == 0)
+					{
+						IEnumerable<Store> stores = await App.Instance.SDKCustomerMasterService.GetStores();
+						SignUpManager.Instance.Stores = stores;
+					}
 				}
-                
-                if (SignUpManager.Instance.Stores == null || SignUpManager.Instance.Stores.Count() == 0)
+				catch (Exception)
 				{
-					IEnumerable<Store> stores = await App.Instance.SDKCustomerMasterService.GetStores();
-					SignUpManager.Instance.Stores = stores;
+					UserDialogs.Instance.ShowError("Une erreur est survenue :(", 2000);
 				}
 
 				IsSignUpFieldsLoading = false;

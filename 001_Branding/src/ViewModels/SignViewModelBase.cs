@@ -67,8 +67,8 @@ namespace Branding.ViewModels
                     this.username,
                     this.password);
 
-                // ContinueWith returns a Task<Task>, so this await finishes once the callback
-                // starts, without waiting for onSuccess or onFailure to finish.
+                // ContinueWith returns a Task<Task>; Unwrap makes this await wait for onSuccess or
+                // onFailure to finish, and brings their errors to the catch below.
                 await authenticationProvider.GetAuthentiticationToken().ContinueWith(async (token) =>
                 {
                     // A faulted token task does not throw here; only errors thrown before or
@@ -82,7 +82,7 @@ namespace Branding.ViewModels
                     {
                         await onSuccess.Invoke(authenticationProvider);
                     }
-                });
+                }).Unwrap();
             }
             catch (Exception)
             {
@@ -101,11 +101,12 @@ namespace Branding.ViewModels
 
         protected async Task OnConnectionSuccessAsync(OAuth2UsernamePasswordAuthenticationProvider authenticationProvider)
         {
-            // The continuation runs whether OnUserConnecting succeeded or faulted, so the home
-            // screen opens in both cases.
+            // The continuation runs whether OnUserConnecting succeeded or faulted; a fault is
+            // thrown on to the caller, and only a success opens the home screen.
             await App.Instance.OnUserConnecting(authenticationProvider).ContinueWith((t) =>
             {
                 UserDialogs.Instance.HideLoading();
+                t.GetAwaiter().GetResult();
 
                 // Root page and navigation changes are marshalled to the UI thread because the
                 // continuation may run on a pool thread.

@@ -186,17 +186,24 @@ namespace Branding.ViewModels
 
         private async Task CenterMapAsync()
         {
-            var geolocator = Plugin.Geolocator.CrossGeolocator.Current;
-            var position = await geolocator.GetPositionAsync();
-            var userPosition = new Position(position.Latitude, position.Longitude);
-            // Min throws on an empty sequence, so this requires at least one pin on the map.
-            var minDistance = map.Pins.Select(p => p.Position.DistanceFrom(userPosition)).Min();
-            // Radius is the nearest store's distance plus 1000 m, e.g. a store 2500 m away gives a
-            // 3500 m radius so it appears on screen.
-            map.MoveToRegion(MapSpan
-                .FromCenterAndRadius(userPosition,
-                 new Distance(minDistance + 1000)
-                ));
+            // Without a position (location refused) the map stays where it is.
+            try
+            {
+                var geolocator = Plugin.Geolocator.CrossGeolocator.Current;
+                var position = await geolocator.GetPositionAsync();
+                var userPosition = new Position(position.Latitude, position.Longitude);
+                // With no pin the nearest distance is 0.
+                var minDistance = map.Pins.Select(p => p.Position.DistanceFrom(userPosition)).DefaultIfEmpty().Min();
+                // Radius is the nearest store's distance plus 1000 m, e.g. a store 2500 m away gives a
+                // 3500 m radius so it appears on screen.
+                map.MoveToRegion(MapSpan
+                    .FromCenterAndRadius(userPosition,
+                     new Distance(minDistance + 1000)
+                    ));
+            }
+            catch (Exception)
+            {
+            }
         }
 
         private void NavigateToAddress(string address)

@@ -20,7 +20,8 @@ namespace Branding.ViewModels
         public Task OnLoad()
         {
             // First check after 2 seconds; the 1-second period is replaced once the first callback
-            // stops the timer.
+            // stops the timer. A timer from an earlier load is stopped first.
+            timer?.Dispose();
             timer = new Timer(TimerCallback, null, 2000, 1000);
 
             return Task.FromResult<object>(null);
@@ -52,10 +53,14 @@ namespace Branding.ViewModels
                     MessengerInstance.Send(new Messages.RefreshMenuMessage());
 
                     MessengerInstance.Send(new Messages.ShowMenuMessage());
+
+                    // The account exists: polling ends here.
+                    timer.Dispose();
+                    return;
                 }
 
-                // Polling restarts every 2 seconds, even after the menu messages were sent. When
-                // PersonManager is null it is not restarted.
+                // Polling restarts every 2 seconds until the account exists. When PersonManager is
+                // null it is not restarted.
                 timer.Change(2000, 2000);
             }
         }

@@ -46,6 +46,8 @@ namespace Branding.Views
             }
         }
 
+        private bool isScrollTracked;
+
         protected override async void OnAppearing()
         {
             base.OnAppearing();
@@ -54,6 +56,10 @@ namespace Branding.Views
             // BindingContext does not implement ILoadableViewModel.
             await ((ViewModels.ILoadableViewModel)BindingContext).OnLoad();
 
+            // Attached on the first appearance only, so returning to the page adds no handler.
+            if (isScrollTracked)
+                return;
+            isScrollTracked = true;
             HomeScrollView.Scrolled += (sender, e) =>
             {
                 if (Device.RuntimePlatform == Device.iOS)

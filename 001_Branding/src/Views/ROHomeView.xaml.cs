@@ -12,6 +12,8 @@ namespace Branding.Views
             NavigationPage.SetHasNavigationBar(this, false);
 		}
 
+		private bool isScrollTracked;
+
 		protected async override void OnAppearing()
 		{
 			base.OnAppearing();
@@ -20,8 +22,10 @@ namespace Branding.Views
 			// handler is attached.
 			await (BindingContext as ILoadableViewModel).OnLoad();
 
-            // Each call to OnAppearing adds another handler, so returning to the page stacks
-            // duplicate handlers that all run on every scroll.
+            // Attached on the first appearance only, so returning to the page adds no handler.
+            if (isScrollTracked)
+                return;
+            isScrollTracked = true;
             HomeScrollView.Scrolled += (sender, e) => {
                 if (Device.RuntimePlatform == "iOS")
                 {

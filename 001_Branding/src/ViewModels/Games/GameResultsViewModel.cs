@@ -38,21 +38,28 @@ namespace Branding.ViewModels.Games
 
             EndUserGamesService GamesService = new EndUserGamesService( Configuration.Instance.GamesUrl, App.Instance.AuthenticationProvider, App.Instance.PerformanceCollector );
 
-			IEnumerable<GameSession> sessions = await GamesService.GetEndedGameSessions();
-
-			// When there are no ended sessions, the wins request is skipped too, so MyWinnings
-			// stays null and no change is raised for it.
-			if ( sessions != null && sessions.Count() > 0 )
+			try
 			{
-				this.ConvertGameSessionToResultSession( sessions );
+				IEnumerable<GameSession> sessions = await GamesService.GetEndedGameSessions();
 
-				IEnumerable<TombolaSession> mySessions = await GamesService.GetWins();
+				// When there are no ended sessions, the wins request is skipped too, so MyWinnings
+				// stays null and no change is raised for it.
+				if ( sessions != null && sessions.Count() > 0 )
+				{
+					this.ConvertGameSessionToResultSession( sessions );
 
-				ConvertSessionToMyWinning( mySessions ); 
+					IEnumerable<TombolaSession> mySessions = await GamesService.GetWins();
+
+					ConvertSessionToMyWinning( mySessions ); 
+				}
+			}
+			catch (Exception)
+			{
+				UserDialogs.Instance.HideLoading();
+				UserDialogs.Instance.ShowError("Une erreur est survenue :(", 2000);
+				return;
 			}
 
-			// HideLoading is reached only if both awaits succeed; a thrown request leaves the
-			// loading dialog on screen.
 			UserDialogs.Instance.HideLoading();
 		}
 

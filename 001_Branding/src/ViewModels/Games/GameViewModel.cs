@@ -178,7 +178,7 @@ namespace Branding.ViewModels.Games
 				        await App.Instance.PersonManager.RefreshPerson();
 
 				        // Loading is hidden before navigation; if an earlier step throws, the
-				        // catch shows the error without first hiding the loading dialog.
+				        // catch hides it and shows the error.
 				        UserDialogs.Instance.HideLoading();
 
 				        await App.Instance.PushViewAsync(new GameBetView
@@ -188,6 +188,7 @@ namespace Branding.ViewModels.Games
 				    }
 				    catch (System.Exception)
 				    {
+				        UserDialogs.Instance.HideLoading();
 				        UserDialogs.Instance.ShowError("Une erreur est survenue :(", 2000);
 				    }
 				}

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Acr.UserDialogs;
 using Branding.Controls;
 using GalaSoft.MvvmLight;
 using Dordatro.Mobile;
@@ -53,9 +54,9 @@ namespace Branding.ViewModels.Profile
                 gridElement.Click += OnHobbyClicked;
 
                 HobbiesGrid.Children.Add(gridElement, actualCell, actualRow);
-                // A row definition is added for every hobby rather than every row, so the grid
-                // ends up with more 84-unit rows than rows actually filled.
-                HobbiesGrid.RowDefinitions.Add(new RowDefinition { Height = 84 });
+                // A row definition is added with the first hobby of each row.
+                if (actualCell == 0)
+                    HobbiesGrid.RowDefinitions.Add(new RowDefinition { Height = 84 });
 
                 actualCell++;
 
@@ -79,12 +80,19 @@ namespace Branding.ViewModels.Profile
             // other child would throw.
             var selectedHobbies = HobbiesGrid.Children
                                       .Cast<ToggleButton>()
-                                      .Where(element => element.IsToggled).Select(element => ((Hobby)element.BindingContext).Id);
+                                      .Where(element => element.IsToggled).Select(element => ((Hobby)element.BindingContext).Id).ToList();
 
-            await customerMasterService.SetHobbies(selectedHobbies);
+            try
+            {
+                await customerMasterService.SetHobbies(selectedHobbies);
+            }
+            catch (Exception)
+            {
+                UserDialogs.Instance.ShowError("Une erreur est survenue :(", 2000);
+                return;
+            }
 
-            // The query is deferred, so the stored Hobbies re-read the grid's toggles each time
-            // they are enumerated.
+            // A snapshot of what was saved, not a query over the toggles.
             App.Instance.PersonManager.Person.Hobbies = selectedHobbies;
 
         }

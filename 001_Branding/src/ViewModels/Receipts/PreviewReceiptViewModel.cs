@@ -52,8 +52,8 @@ namespace Branding.ViewModels.Receipts
         async void UploadImage()
         {
             ImageIsUploading = true;
-            // Set before the send and never reset, so the command stays disabled after one
-            // attempt, whether it succeeds or fails.
+            // Set before the send, so the command stays disabled after one attempt, whether it
+            // succeeds or fails; only an attempt that could not run offline resets it.
             imageIsUploaded = true;
             // Disables the button straight away so a second tap cannot send the same image again.
             UploadImageCommand.RaiseCanExecuteChanged();
@@ -110,6 +110,14 @@ namespace Branding.ViewModels.Receipts
                     UserDialogs.Instance.Alert(new AlertConfig { Title = "Erreur", Message = "Impossible d'analyser votre photo. Veuillez la reprendre svp.", OnAction = async () => await App.Instance.PopViewAsync() });
                 }
             });
+
+            // Offline nothing was sent, so the button is given back for another try.
+            if (!NetworkManager.IsNetworkAvailable())
+            {
+                ImageIsUploading = false;
+                imageIsUploaded = false;
+                UploadImageCommand.RaiseCanExecuteChanged();
+            }
         }
 
         bool CanUploadImage() => !imageIsUploaded;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Acr.UserDialogs;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
@@ -19,7 +20,7 @@ namespace Branding.ViewModels.Receipts
             var subTitle = ConsolidateAsDate(receipt.Date, "Pas de date détectée");
             var total = ConsolidateAsNumber(receipt.Total, "Pas de montant détecté");
             // Default status; it stays for Rejected receipts whose reason matches none of the
-            // three known codes, and for any status not listed below.
+            // three known codes, and for any other status not listed below (the refusals).
             var status = "Rejeté par l'opérateur";
 
             // Overwrites DateCreated on the passed-in receipt itself, so converting the same
@@ -29,6 +30,7 @@ namespace Branding.ViewModels.Receipts
             switch (receipt.Status)
             {
                 case ReceiptStatus.NotHandledYet:
+                case ReceiptStatus.ToBeValidated:
                     status = "En cours de validation";
                     break;
                 case ReceiptStatus.Validated:
@@ -97,8 +99,9 @@ namespace Branding.ViewModels.Receipts
             try
             {
                 // Parsing uses the current culture, so the same text can parse differently or
-                // throw depending on the device locale.
-                var date = DateTime.Parse(value);
+                // throw depending on the device locale. A text without a time zone is read as
+                // UTC, so the conversion below leaves the receipt's own time as it is.
+                var date = DateTime.Parse(value, CultureInfo.CurrentCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
 
                 date = date.ToUniversalTime();
 
@@ -118,9 +121,9 @@ namespace Branding.ViewModels.Receipts
 
             try
             {
-                // Dots become commas before parsing with the current culture, e.g. "12.50" becomes
-                // "12,50", which gives 12.5 under a comma-decimal culture.
-                var number = double.Parse(value.Replace('.', ','));
+                // Commas become dots before parsing with the invariant culture, e.g. "12,50" becomes
+                // "12.50", which gives 12.5 whatever the device's culture.
+                var number = double.Parse(value.Replace(',', '.'), CultureInfo.InvariantCulture);
 
                 // Uses the current culture's default number format, e.g. 12.5 shows as "12,5 €"
                 // under a comma-decimal culture.

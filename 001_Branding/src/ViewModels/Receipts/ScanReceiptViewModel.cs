@@ -107,34 +107,43 @@ namespace Branding.ViewModels.Receipts
             {
                 UserDialogs.Instance.ShowLoading("Chargement de vos tickets");
 
-                foreach (var receipt in
-                    await new EndUserReceiptsService(Configuration.Instance.ReceiptsUrl,
-                            App.Instance.AuthenticationProvider,
-                            App.Instance.PerformanceCollector)
-                        .GetAllReceipts())
+                try
                 {
-                    switch (receipt.Status)
+                    foreach (var receipt in
+                        await new EndUserReceiptsService(Configuration.Instance.ReceiptsUrl,
+                                App.Instance.AuthenticationProvider,
+                                App.Instance.PerformanceCollector)
+                            .GetAllReceipts())
                     {
-                        case ReceiptStatus.ToBeValidated:
-                            ValidatingReceipts.Add(ReceiptCleaner.ConvertToReceiptModel(receipt));
-                            break;
-                        case ReceiptStatus.Validated:
-                            ValidatedReceipts.Add(ReceiptCleaner.ConvertToReceiptModel(receipt));
-                            break;
-                        // These refusal reasons all go to the single refused list, so the list
-                        // itself does not record which reason applied.
-                        case ReceiptStatus.UnknownStore:
-                        case ReceiptStatus.EligibleProductNotFound:
-                        case ReceiptStatus.IncorrectAmount:
-                        case ReceiptStatus.UsedUpGain:
-                        case ReceiptStatus.UnReadable:
-                            RefusedReceipts.Add(ReceiptCleaner.ConvertToReceiptModel(receipt));
-                            break;
-                        // Any status not listed above is dropped. continue moves on to the next
-                        // receipt, so it appears in none of the three lists.
-                        default:
-                            continue;
+                        switch (receipt.Status)
+                        {
+                            case ReceiptStatus.ToBeValidated:
+                                ValidatingReceipts.Add(ReceiptCleaner.ConvertToReceiptModel(receipt));
+                                break;
+                            case ReceiptStatus.Validated:
+                                ValidatedReceipts.Add(ReceiptCleaner.ConvertToReceiptModel(receipt));
+                                break;
+                            // These refusal reasons all go to the single refused list, so the list
+                            // itself does not record which reason applied.
+                            case ReceiptStatus.UnknownStore:
+                            case ReceiptStatus.EligibleProductNotFound:
+                            case ReceiptStatus.IncorrectAmount:
+                            case ReceiptStatus.UsedUpGain:
+                            case ReceiptStatus.UnReadable:
+                                RefusedReceipts.Add(ReceiptCleaner.ConvertToReceiptModel(receipt));
+                                break;
+                            // Any status not listed above is dropped. continue moves on to the next
+                            // receipt, so it appears in none of the three lists.
+                            default:
+                                continue;
+                        }
                     }
+                }
+                catch (Exception)
+                {
+                    UserDialogs.Instance.HideLoading();
+                    UserDialogs.Instance.ShowError("Une erreur est survenue :(", 2000);
+                    return;
                 }
                 UserDialogs.Instance.HideLoading();
             });
